@@ -1,5 +1,6 @@
 using System.IO;
 using System.Drawing;
+using DorvoNia;
 
 namespace BumbleBee_Toughbook
 {
@@ -28,19 +29,19 @@ namespace BumbleBee_Toughbook
             }
             set
             {
-                // Choosing a file resets the byte count and marks the log closed, and the name is
-                // saved for RestoreState.
+                // Choosing a file resets the byte count and marks the log closed (no file: logging
+                // can not be enabled), and the name is saved for RestoreState.
                 _FileName = value;
                 Bytes = 0;
-                LogStatus = LS_CLOSED;
+                LogStatus = _FileName == "" ? LS_NONE : LS_CLOSED;
                 Save.Write("LogFileName", _FileName);
 
             }
         }
         public static string FileSize = "0 bytes";
 
-        private static YellowJacketTablet lte = null;
-        public static void SetReference(YellowJacketTablet yjt)
+        private static DorvoNia.DorvoNia lte = null;
+        public static void SetReference(DorvoNia.DorvoNia yjt)
         {
             lte = yjt;
         }

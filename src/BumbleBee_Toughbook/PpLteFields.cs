@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using DorvoNia;
 
 namespace BumbleBee_Toughbook
 {
@@ -107,6 +108,7 @@ namespace BumbleBee_Toughbook
 
         private void Fields_Resize(object sender, EventArgs e)
         {
+            if (bm == null) return;
             // This replaces the placement made in Fields_Load.
             bm.Left = 83 * Width / 100;
             bm.Top = 25;

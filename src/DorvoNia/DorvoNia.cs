@@ -4,6 +4,7 @@ using System.Runtime;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
+using BumbleBee_Toughbook;
 
 namespace DorvoNia
 {
@@ -164,8 +165,8 @@ namespace DorvoNia
 			RecLength = e.Length;
 
 			// Records are logged only at log level 2, after they have been processed.
-			if ( DorvoNia.Log.LogStatus == 2 ) 
-				DorvoNia.Log.Write( RecID, RecData, RecLength );
+			if ( Log.LogStatus == 2 ) 
+				Log.Write( RecID, RecData, RecLength );
 
 			// Responses drive a start-up chain: the firmware reply requests the serial number, and
 			// the serial reply requests band data. Each step begins only once the previous reply
@@ -325,6 +326,7 @@ namespace DorvoNia
 					LData = new LteData();
 					LData.Load( data, bytes );
                     LData.CurrentFrequency = Settings.CurrentFrequency;
+                    LData.CurrentIndex = Settings.FrequencyIndex;
 					NewLteData( LData );
 					break;
 
@@ -520,12 +522,11 @@ namespace DorvoNia
 		}
 
 		/// <summary>
-		/// The frequency is in MHz and is stored as 0.05 MHz steps. The uint overload stores its
-		/// value unchanged.
+		/// The frequency is in MHz and is stored in MHz, as SendSingleFrequency reads it.
 		/// </summary>
 		public void QueueFrequency( double frequency )
 		{
-			Settings.SingleFrequency = (uint)(frequency / 0.05);
+			Settings.SingleFrequency = frequency;
 		}
 
 		/// <summary>
@@ -891,6 +892,7 @@ namespace DorvoNia
 		private void StoreFirmwareVersion( byte [] data, uint length )
 		{
 			FirmwareVersion = Encoding.ASCII.GetString( data, 0, (int)length );
+			FirmwareVersion.CopyTo( 0, chFirmwareVersion, 0, Math.Min( FirmwareVersion.Length, chFirmwareVersion.Length ) );
 		}
 
 		/// <summary>
@@ -899,6 +901,7 @@ namespace DorvoNia
 		private void StoreSerialNumber( byte [] data, uint length )
 		{
 			SerialNumber = Encoding.ASCII.GetString( data, 0, 6 );
+			SerialNumber.CopyTo( 0, chSerialNumber, 0, 6 );
 		}
 
 		private void StoreCurrentFrequency( byte [] data, uint length )
@@ -1321,7 +1324,7 @@ public class SpectrumParms
 	/// <summary>
 	/// Inverse of ResBW_To_Samples. Unlisted counts fall back to 50.
 	/// </summary>
-	private ushort Samples_To_ResBW( int value )
+	internal static ushort Samples_To_ResBW( int value )
 	{
 		ushort ret;
 

@@ -210,6 +210,7 @@ namespace DorvoNia
 
         private void FrequencyList_Resize(object sender, EventArgs e)
         {
+            if (bm == null) return;
             bm.Left = 62 * Width / 100;
             bm.Top = Height/10;
             bm.Width = 34 * Width / 100;

@@ -3,7 +3,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Drawing.Imaging;
 using GpsDemoApp;
-using FenvetiaDataArrayMapping;
 
 namespace DorvoNia
 {
@@ -180,6 +179,7 @@ namespace DorvoNia
 
         private void Gps_Resize(object sender, EventArgs e)
         {
+            if (bm == null) return;
             // Layout is in percentages of the control size. For example, a width of 813 puts the
             // menu at Left 674.
             bm.Left = (83 * Width) / 100;

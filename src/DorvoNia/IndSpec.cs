@@ -253,6 +253,7 @@ namespace DorvoNia
 
         private void IndSpec_Resize(object sender, EventArgs e)
         {
+            if (spec == null) return;
             // Replaces the layout from IndSpec_Load. Both parts start 30 px in, inside the border
             // drawn 20 px in. At 530 wide the menu starts at 439 and is 79 wide, and the spectrum
             // is 409 wide.

@@ -312,6 +312,7 @@ namespace DorvoNia
         /// </summary>
         private void LTE_Resize(object sender, EventArgs e)
         {
+            if (cm == null) return;
             cm.Left = 30;
             cm.Top = 30;
             cm.Width = 13 * Width / 100;

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using System.Threading;
+using BumbleBee_Toughbook;
 
 namespace DorvoNia
 {
@@ -31,7 +32,7 @@ namespace DorvoNia
         PpDataType pdt;
         PpGpsFields pgf;
         PpSpectrumFields psf;
-        PpLteFields plf;
+        BumbleBee_Toughbook.PpLteFields plf;
         SlideMenu sm;
         Spectrum sp;
         Status st;
@@ -192,7 +193,7 @@ namespace DorvoNia
             psf.Return += new ReturnEventHandler(this.ModeReturn);
             psf.Hibernate();
 
-            plf = new PpLteFields(pScreen);
+            plf = new BumbleBee_Toughbook.PpLteFields(pScreen);
             plf.Return += new ReturnEventHandler(this.ModeReturn);
             plf.Hibernate();
 

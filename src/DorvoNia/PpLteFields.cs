@@ -119,7 +119,9 @@ namespace DorvoNia {
 
         #region screen builder
         private void Fields_Resize(object sender, EventArgs e) {
-            // Uses bm, which Fields_Load creates, and replaces the placement set there.
+            // Uses bm, which Fields_Load creates (nothing to place before then), and replaces the
+            // placement set there.
+            if (bm == null) return;
             bm.Left = 83 * Width / 100;
             bm.Top = 25;
             bm.Width = 15 * Width / 100;

@@ -658,10 +658,11 @@ namespace DorvoNia
         }
 
         /// <summary>
-        /// Relies on g and bm, which exist only after Spectrum_Load has run.
+        /// Does nothing until Spectrum_Load has built g and bm.
         /// </summary>
         private void Spectrum_Resize(object sender, EventArgs e)
         {
+            if (g == null) return;
             g.Left = 30;
             g.Width = 83*this.Width/100 - 30;
             g.Top = 30;

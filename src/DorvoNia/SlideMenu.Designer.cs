@@ -1,6 +1,6 @@
 namespace DorvoNia
 {
-    partial class SlideControl
+    partial class SlideMenu
     {
         /// <summary>
         /// Required designer variable.

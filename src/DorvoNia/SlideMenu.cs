@@ -5,7 +5,7 @@ using System.Drawing;
 
 namespace DorvoNia
 {
-    public partial class SlideControl : UserControl
+    public partial class SlideMenu : UserControl
     {
         private object container;
         private List<Button> Btn = new List<Button>();
@@ -13,7 +13,13 @@ namespace DorvoNia
         private Font f = new Font(FontFamily.GenericSansSerif, 18, FontStyle.Bold, GraphicsUnit.Point);
         private ImageList ModeImages;
 
-        public SlideControl(Control c, object o, ImageList il)
+        public event ReturnEventHandler Return;
+
+        public SlideMenu(Control c) : this(c, null, null)
+        {
+        }
+
+        public SlideMenu(Control c, object o, ImageList il)
         {
             InitializeComponent();
             container = o;
@@ -25,9 +31,6 @@ namespace DorvoNia
         {
             int Xsize = (this.Width - (20 * ButtonCount)) / ButtonCount;
             
-            // The list is emptied on Load, so only modes added after Load are placed by
-            // ArrangeModes.
-            Btn.Clear();
            
         }
 
@@ -48,6 +51,8 @@ namespace DorvoNia
             b.BackgroundImage = im;
             b.ImageAlign = ContentAlignment.TopCenter;
             b.TextImageRelation = TextImageRelation.ImageAboveText;
+            b.Tag = Btn.Count;
+            b.Click += new EventHandler(b_Click);
 
             // The new button is arranged at once, because AddMode may be called while the strip is
             // already showing.
@@ -62,8 +67,7 @@ namespace DorvoNia
 
         /// <summary>
         /// The width is split into ButtonCount slots with 20 px gaps. For width 729 each button is
-        /// 125 px wide, at lefts 10, 155, 300, 445 and 590. A sixth mode would start at 735, beyond
-        /// the edge.
+        /// 125 px wide, at lefts 10, 155, 300, 445 and 590. A sixth mode starts a second row.
         /// </summary>
         private void ArrangeModes()
         {
@@ -71,16 +75,38 @@ namespace DorvoNia
             int Xsize = (this.Width - (20 * ButtonCount)) / ButtonCount;
             foreach (Button b in Btn)
             {
-                b.Left = 10 + j * (Xsize + 20);
+                b.Left = 10 + (j % ButtonCount) * (Xsize + 20);
                 b.Width = Xsize;
-                b.Top = 10;
-                b.Height = this.Height/2;
+                b.Top = 10 + (j / ButtonCount) * (this.Height / 2);
+                b.Height = this.Height/2 - 20;
                 j++;
             }
         }
 
         private void SlideControl_Click(object sender, EventArgs e)
         {
+        }
+
+        private void b_Click(object sender, EventArgs e)
+        {
+            Return(this, new ReturnEventArgs((int)((Button)sender).Tag));
+        }
+
+        public void Hibernate()
+        {
+            Dock = DockStyle.None;
+            Width = 0;
+            Height = 0;
+            Visible = false;
+            Enabled = false;
+        }
+
+        public void Restore()
+        {
+            Dock = DockStyle.Fill;
+            Visible = true;
+            Enabled = true;
+            ArrangeModes();
         }
     }
 }
