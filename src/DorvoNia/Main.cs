@@ -650,9 +650,10 @@ namespace DorvoNia
                 Flash = !Flash;
             }
 
-            // Repainting every second keeps the clock, the link state and the flashing battery
-            // current.
+            // Repainting every second keeps the clock, the link state, the flashing battery and
+            // the header's bands current.
             pStatus.Invalidate();
+            pHeader.Invalidate();
         }
 
         private void WatchDogTimer_Tick(object sender, EventArgs e)
