@@ -88,6 +88,9 @@ namespace DorvoNia
 
         private void Main_Load(object sender, EventArgs e)
         {
+            // Fits pScreen to the scaled layout; a window that is never resized (no window
+            // manager maximises it) raises no Resize of its own.
+            Main_Resize(this, EventArgs.Empty);
             st = new Status(pScreen);
             st.Return += new ReturnEventHandler(this.ModeReturn);
             st.ClearStatus();
