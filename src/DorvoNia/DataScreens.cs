@@ -30,15 +30,7 @@ namespace DorvoNia
             Fields = new FieldInfo[labels.Length];
             for (int i = 0; i < labels.Length; i++)
             {
-                Toggles[i] = new CheckBox();
-                Toggles[i].Parent = this;
-                Toggles[i].Appearance = Appearance.Button;
-                Toggles[i].FlatStyle = FlatStyle.Flat;
-                Toggles[i].TextAlign = ContentAlignment.MiddleCenter;
-                Toggles[i].Text = labels[i];
-                Toggles[i].ForeColor = Color.White;
-                Toggles[i].FlatAppearance.CheckedBackColor = Color.Blue;
-                Toggles[i].Font = new Font(FontFamily.GenericSansSerif, 14, FontStyle.Bold, GraphicsUnit.Point);
+                Toggles[i] = AddToggle<CheckBox>(labels[i], 14);
                 Fields[i] = typeof(PostProcess).GetField(fields[i]);
             }
             Parent = c;
@@ -108,15 +100,7 @@ namespace DorvoNia
         {
             for (int i = 0; i < Types.Length; i++)
             {
-                Types[i] = new RadioButton();
-                Types[i].Parent = this;
-                Types[i].Appearance = Appearance.Button;
-                Types[i].FlatStyle = FlatStyle.Flat;
-                Types[i].TextAlign = ContentAlignment.MiddleCenter;
-                Types[i].Text = PostProcess.DataTypeNames[i];
-                Types[i].ForeColor = Color.White;
-                Types[i].FlatAppearance.CheckedBackColor = Color.Blue;
-                Types[i].Font = new Font(FontFamily.GenericSansSerif, 18, FontStyle.Bold, GraphicsUnit.Point);
+                Types[i] = AddToggle<RadioButton>(PostProcess.DataTypeNames[i], 18);
             }
             Parent = c;
         }
@@ -358,14 +342,7 @@ namespace DorvoNia
         public Options(Control c)
             : base(Color.White, "RETURN")
         {
-            ShowInstructions = new CheckBox();
-            ShowInstructions.Parent = this;
-            ShowInstructions.Appearance = Appearance.Button;
-            ShowInstructions.FlatStyle = FlatStyle.Flat;
-            ShowInstructions.TextAlign = ContentAlignment.MiddleCenter;
-            ShowInstructions.ForeColor = Color.White;
-            ShowInstructions.FlatAppearance.CheckedBackColor = Color.Blue;
-            ShowInstructions.Font = new Font(FontFamily.GenericSansSerif, 18, FontStyle.Bold, GraphicsUnit.Point);
+            ShowInstructions = AddToggle<CheckBox>("", 18);
             ShowInstructions.CheckedChanged += new EventHandler(ShowInstructions_CheckedChanged);
             Parent = c;
         }

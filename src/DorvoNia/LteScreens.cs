@@ -6,16 +6,49 @@ using System.Windows.Forms;
 namespace DorvoNia
 {
     /// <summary>
+    /// An LTE screen: Restore asks the unit for the screen's mode and takes the LTE data;
+    /// Hibernate lets the data go.
+    /// </summary>
+    public abstract class LteScreen : MenuScreen
+    {
+        protected ILTE LtePortal;
+        private byte Mode;
+        private byte SubMode;
+
+        protected LteScreen(ILTE l, byte mode, byte submode, Color frame, params string[] buttons)
+            : base(frame, buttons)
+        {
+            LtePortal = l;
+            Mode = mode;
+            SubMode = submode;
+        }
+
+        public override void Restore()
+        {
+            LtePortal.SetMode(Mode, SubMode);
+            LtePortal.Attach(NewLteData);
+            base.Restore();
+        }
+
+        public override void Hibernate()
+        {
+            LtePortal.Detach(NewLteData);
+            base.Hibernate();
+        }
+
+        protected abstract void NewLteData(object sender, LteData ld);
+    }
+
+    /// <summary>
     /// Mode 1: the scan over the frequency list. Every cell heard is a bar by cell ID and a row,
     /// in its frequency's colour; a cell silent for a few seconds is dropped. The buttons are
     /// FREQ LIST, one per list frequency (that frequency's cells, mode 13) and RETURN.
     /// </summary>
-    public class LTE : MenuScreen
+    public class LTE : LteScreen
     {
         private const int FALL_OFF_SECONDS = 5;
         private const int MAX_FREQUENCIES = 16;
 
-        private ILTE LtePortal;
         private BarChart bc;
         private ListBox lb;
         private List<LteItem> Cells = new List<LteItem>();
@@ -24,9 +57,8 @@ namespace DorvoNia
         private int ShownCount = -1;
 
         public LTE(Control c, ILTE l)
-            : base(Color.Lime, new string[MAX_FREQUENCIES + 2])
+            : base(l, DorvoNia.LTE_MODE, DorvoNia.LSM_FREQUENCY_LIST, Color.Lime, new string[MAX_FREQUENCIES + 2])
         {
-            LtePortal = l;
             lb = AddList();
             lb.DrawMode = DrawMode.OwnerDrawFixed;
             lb.ItemHeight = 20;
@@ -50,8 +82,6 @@ namespace DorvoNia
             Cells.Clear();
             bc.ClearBars();
             ShownCount = -1;
-            LtePortal.SetMode(DorvoNia.LTE_MODE, DorvoNia.LSM_FREQUENCY_LIST);
-            LtePortal.Attach(NewLteData);
             RefreshTimer.Enabled = true;
             ShowRows();
             base.Restore();
@@ -59,12 +89,11 @@ namespace DorvoNia
 
         public override void Hibernate()
         {
-            LtePortal.Detach(NewLteData);
             RefreshTimer.Enabled = false;
             base.Hibernate();
         }
 
-        private void NewLteData(object sender, LteData ld)
+        protected override void NewLteData(object sender, LteData ld)
         {
             if (!ld.BasicInfoLoaded)
                 return;
@@ -163,16 +192,14 @@ namespace DorvoNia
     /// <summary>
     /// Mode 14: the chosen cell's values (Settings.SingleID) from its LTE data records.
     /// </summary>
-    public class LTE_ID : MenuScreen
+    public class LTE_ID : LteScreen
     {
-        private ILTE LtePortal;
         private ListBox lb;
         private LteData Last;
 
         public LTE_ID(Control c, ILTE l)
-            : base(Color.Lime, "MULTIPATH", "SPECTRUM", "TEMPORAL", "RETURN")
+            : base(l, DorvoNia.LTE_SINGLE_MODE, DorvoNia.LSM_ID, Color.Lime, "MULTIPATH", "SPECTRUM", "TEMPORAL", "RETURN")
         {
-            LtePortal = l;
             lb = AddList();
             lb.Font = new Font(FontFamily.GenericMonospace, 16, FontStyle.Bold, GraphicsUnit.Point);
             Parent = c;
@@ -182,18 +209,10 @@ namespace DorvoNia
         {
             Last = null;
             ShowCell();
-            LtePortal.SetMode(DorvoNia.LTE_SINGLE_MODE, DorvoNia.LSM_ID);
-            LtePortal.Attach(NewLteData);
             base.Restore();
         }
 
-        public override void Hibernate()
-        {
-            LtePortal.Detach(NewLteData);
-            base.Hibernate();
-        }
-
-        private void NewLteData(object sender, LteData ld)
+        protected override void NewLteData(object sender, LteData ld)
         {
             if (ld.BasicInfoLoaded && ld.ID == Settings.SingleID)
             {
@@ -239,16 +258,14 @@ namespace DorvoNia
     /// Mode 15: the chosen cell's 64 CIR taps in dB below the strongest. A sideways swipe moves to
     /// the neighbouring analysis screen.
     /// </summary>
-    public class Multipath : MenuScreen
+    public class Multipath : LteScreen
     {
         private const int TAPS = 64;
-        private ILTE LtePortal;
         private MultipathGrid mg;
 
         public Multipath(Control c, ILTE l)
-            : base(Color.Aqua, "RETURN")
+            : base(l, DorvoNia.LTE_SINGLE_MODE, DorvoNia.LSM_MULTIPATH, Color.Aqua, "RETURN")
         {
-            LtePortal = l;
             mg = new MultipathGrid(this);
             mg.AllocateArrays(TAPS);
             mg.SetDataRangeX(0, TAPS);
@@ -260,20 +277,7 @@ namespace DorvoNia
             Parent = c;
         }
 
-        public override void Restore()
-        {
-            LtePortal.SetMode(DorvoNia.LTE_SINGLE_MODE, DorvoNia.LSM_MULTIPATH);
-            LtePortal.Attach(NewLteData);
-            base.Restore();
-        }
-
-        public override void Hibernate()
-        {
-            LtePortal.Detach(NewLteData);
-            base.Hibernate();
-        }
-
-        private void NewLteData(object sender, LteData ld)
+        protected override void NewLteData(object sender, LteData ld)
         {
             if (!ld.MultipathLoaded || (ld.BasicInfoLoaded && ld.ID != Settings.SingleID))
                 return;
@@ -310,17 +314,15 @@ namespace DorvoNia
     /// <summary>
     /// Mode 17: the chosen cell's RSRP, RSSI and RSRQ over its latest records, as three traces.
     /// </summary>
-    public class IndTemporal : MenuScreen
+    public class IndTemporal : LteScreen
     {
         private const int SAMPLES = 100;
-        private ILTE LtePortal;
         private Grid g;
         private List<LteItem> History = new List<LteItem>();
 
         public IndTemporal(Control c, ILTE l)
-            : base(Color.Aqua, "RETURN")
+            : base(l, DorvoNia.LTE_SINGLE_MODE, DorvoNia.LSM_ID, Color.Aqua, "RETURN")
         {
-            LtePortal = l;
             g = new Grid(this);
             g.FollowTraceSettings = false;
             g.SetDataRangeX(0, SAMPLES);
@@ -337,18 +339,10 @@ namespace DorvoNia
             History.Clear();
             for (int n = 0; n < 3; n++)
                 g.InitializePoints(n);
-            LtePortal.SetMode(DorvoNia.LTE_SINGLE_MODE, DorvoNia.LSM_ID);
-            LtePortal.Attach(NewLteData);
             base.Restore();
         }
 
-        public override void Hibernate()
-        {
-            LtePortal.Detach(NewLteData);
-            base.Hibernate();
-        }
-
-        private void NewLteData(object sender, LteData ld)
+        protected override void NewLteData(object sender, LteData ld)
         {
             if (!ld.BasicInfoLoaded || ld.ID != Settings.SingleID)
                 return;

@@ -104,6 +104,28 @@ namespace DorvoNia
         }
 
         /// <summary>
+        /// A check box or radio button drawn as a touch button, blue while it is on.
+        /// </summary>
+        protected T AddToggle<T>(string text, float points) where T : ButtonBase, new()
+        {
+            T t = new T();
+            t.Parent = this;
+            t.FlatStyle = FlatStyle.Flat;
+            t.TextAlign = ContentAlignment.MiddleCenter;
+            t.Text = text;
+            t.ForeColor = FrameColor;
+            t.FlatAppearance.CheckedBackColor = Color.Blue;
+            t.Font = new Font(FontFamily.GenericSansSerif, points, FontStyle.Bold, GraphicsUnit.Point);
+            CheckBox c = t as CheckBox;
+            if (c != null)
+                c.Appearance = Appearance.Button;
+            RadioButton r = t as RadioButton;
+            if (r != null)
+                r.Appearance = Appearance.Button;
+            return t;
+        }
+
+        /// <summary>
         /// Replaces the list's lines only where they changed, so a refresh does not flicker.
         /// </summary>
         protected static void ShowLines(ListBox lb, params string[] lines)
