@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
+using System.Threading;
 using BumbleBee_Toughbook;
 
 namespace DorvoNia
@@ -155,9 +157,18 @@ namespace DorvoNia
         }
 
         /// <summary>
-        /// Writes the table and returns the number of rows under its header.
+        /// Writes the table, its numbers and dates in the invariant culture whatever the user's
+        /// number format, and returns the number of rows under its header.
         /// </summary>
         public static int Process(string logFile, string csvFile)
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
+            try { return Write(logFile, csvFile); }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
+        }
+
+        private static int Write(string logFile, string csvFile)
         {
             int rows = 0;
             double frequency = 0;

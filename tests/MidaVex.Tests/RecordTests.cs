@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using BumbleBee_Toughbook;
 using DorvoNia;
 using Xunit;
@@ -134,7 +136,11 @@ namespace MidaVex.Tests
                 PostProcess.SK_GPSVelocity = PostProcess.SK_GPSBearing = PostProcess.SK_GPSDate = PostProcess.SK_GPSSatellites = PostProcess.SK_GPSLock = false;
                 PostProcess.SK_GPSTime = true;
                 string csv = file + ".csv";
-                Assert.Equal(1, PostProcess.Process(file, csv));
+                // A decimal-comma culture must not split the table's numbers into two columns.
+                CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                try { Assert.Equal(1, PostProcess.Process(file, csv)); }
+                finally { Thread.CurrentThread.CurrentCulture = culture; }
                 Assert.Equal(new[] { "Latitude,Altitude (m),Time", "-51.500000,100.000,09:05:07" }, File.ReadAllLines(csv));
                 File.Delete(csv);
             }
