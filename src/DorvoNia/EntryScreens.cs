@@ -113,9 +113,9 @@ namespace DorvoNia
             Entries.Items.Clear();
             foreach (string s in Settings.Range.Entry)
                 Entries.Items.Add(s + " " + Settings.Range.Units);
+            base.Restore();
             if (Settings.Range.EntryIndex >= 0 && Settings.Range.EntryIndex < Entries.Items.Count)
                 Entries.SelectedIndex = Settings.Range.EntryIndex;
-            base.Restore();
         }
 
         private void Entries_Click(object sender, EventArgs e)

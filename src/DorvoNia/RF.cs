@@ -36,10 +36,14 @@ namespace DorvoNia
             return (uint)Math.Round(MHz / STEP_MHZ);
         }
 
-        public bool InBand(uint step)
+        /// <summary>
+        /// Takes the frequency as SpectrumParms.Validate passes it: a quarter of a bin number
+        /// (4 steps, 0.2 MHz).
+        /// </summary>
+        public bool InBand(uint quarterStep)
         {
             foreach (BandCls b in CBand)
-                if (step >= b.Start && step <= b.Stop)
+                if (quarterStep * 4 >= b.Start && quarterStep * 4 <= b.Stop)
                     return true;
             return false;
         }

@@ -358,12 +358,13 @@ namespace DorvoNia
                     // every chunk until the next tick.
                     Settings.StartHz = Settings.CenterHz - Settings.SpanHz/2.0;
                     Settings.StopHz = Settings.CenterHz + Settings.SpanHz/2.0;
+                    Update2Needed = true;
                 }
 
 
                 if (sd.GetResBW() != Settings.ResBW)
                 {
-                    Update2Needed = true;                    
+                    Update1Needed = true;
                     Settings.ResBW = sd.GetResBW();
                 }
                 if (sd.RefLevel != Settings.ReferenceLevel)
@@ -644,6 +645,8 @@ namespace DorvoNia
                         {
                             SpecPortal.SetTriggerOff();
                             TriggerTimer.Enabled = false;
+                            g.SetTextLine(1, "");
+                            g.Invalidate();
                         }
                         break;
                 }
@@ -743,6 +746,7 @@ namespace DorvoNia
                 else                                                                    //hasn't been triggered yet
                 {
                     g.SetTextLine(1, "");                                           //Reset Line showing text
+                    g.Invalidate();
                     Settings.TriggerWaiting = true;                                 //Start trigger
                     TriggerCounter = 0;
                 }

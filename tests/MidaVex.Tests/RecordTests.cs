@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -53,6 +54,48 @@ namespace MidaVex.Tests
                 // Centre 2410 shrinks the 100 MHz span to 20 MHz to stay inside the band.
                 Assert.Equal(48000u, BitConverter.ToUInt32(sent, 12));
                 Assert.Equal(400u, BitConverter.ToUInt32(sent, 16));
+                d.Disconnect();
+            }
+        }
+
+        // The last scan packet (cmd 6) in what was sent, with its doubled DLEs made single.
+        static byte[] LastScanPacket(byte[] sent)
+        {
+            int i = sent.Length - 3;
+            while (!(sent[i] == 0x10 && sent[i + 1] == 0x02 && sent[i + 2] == 6))
+                i--;
+            List<byte> packet = new List<byte>();
+            for (; i < sent.Length; i++)
+            {
+                packet.Add(sent[i]);
+                if (sent[i] == 0x10 && i + 1 < sent.Length && sent[i + 1] == 0x10)
+                    i++;
+            }
+            return packet.ToArray();
+        }
+
+        [Fact]
+        public void EnteredSweepSurvivesTheSpectrumModeReply()
+        {
+            using (Unit unit = new Unit())
+            {
+                DorvoNia.DorvoNia d = new DorvoNia.DorvoNia();
+                Assert.True(d.Connect());
+                unit.Send(7, Unit.Bytes((ushort)1, 48000u, 50000u));
+                d.SetMode(DorvoNia.DorvoNia.SPECTRUM_MODE);
+                unit.Send(3, DorvoNia.DorvoNia.SPECTRUM_MODE);
+                d.Port.ReadRecords();
+                d.SetCenterFrequency(2430.0);
+                byte[] entered = LastScanPacket(unit.Received());
+                int before = unit.Received().Length;
+
+                // Returning to the spectrum screen asks for the mode again; the reply restores the sweep.
+                d.SetMode(DorvoNia.DorvoNia.SPECTRUM_MODE);
+                unit.Send(3, DorvoNia.DorvoNia.SPECTRUM_MODE);
+                d.Port.ReadRecords();
+                byte[] sent = LastScanPacket(unit.Received().Skip(before).ToArray());
+                Assert.Equal(BitConverter.ToUInt32(entered, 12), BitConverter.ToUInt32(sent, 12));
+                Assert.Equal(BitConverter.ToUInt32(entered, 16), BitConverter.ToUInt32(sent, 16));
                 d.Disconnect();
             }
         }

@@ -85,8 +85,10 @@ namespace MidaVex.Tests
         {
             RF rf = new RF();
             rf.Load(Unit.Bytes((ushort)2, 48000u, 50000u, 100000u, 101000u), 18);
-            Assert.True(rf.InBand(49000));
-            Assert.False(rf.InBand(60000));
+            // InBand takes a quarter of a step count, as SpectrumParms.Validate passes it.
+            Assert.True(rf.InBand(48000 / 4));
+            Assert.False(rf.InBand(47996 / 4));
+            Assert.False(rf.InBand(60000 / 4));
             Assert.Equal(2401.0, rf.Normalize(2390.0, 1.0));
             Assert.Equal(2498.0, rf.Normalize(2499.5, 0, 2));
             Assert.Equal(5010.0, rf.Normalize(5010.0, 1.0));
