@@ -198,15 +198,11 @@ namespace DorvoNia
 
         public void ArrangeModes()
         {
-            // With no active buttons there is nothing to lay out, and the division below would be
-            // by zero.
-            if (ActiveButtons < 1)
-                return;
-
             // 50 px of margin, 25 at each end, keeps the buttons inside the border drawn 10 px in.
             // At 289 high with 5 buttons, each cell is 47 high and the tops are at 25, 72, 119,
-            // 166 and 213.
-            int cell_height = (Height - 50) / ActiveButtons;
+            // 166 and 213. With no active buttons every button is hidden, and Math.Max keeps the
+            // division from being by zero.
+            int cell_height = (Height - 50) / Math.Max(ActiveButtons, 1);
 
             for (int i = 0; i < BtnList.Count; i++)
             {

@@ -590,7 +590,7 @@ namespace DorvoNia
 
 					for ( int k = 0; k < count; k++ )
 					{
-						freqMHz = (double)( this.RetrieveScanListRegistry( k ) ) * 0.05;
+						freqMHz = Math.Round( (double)( this.RetrieveScanListRegistry( k ) ) * 0.05, 2 );
 						AddFrequency( freqMHz );
 					}
 				}
@@ -610,9 +610,9 @@ namespace DorvoNia
 
 			for (int k = 0;k < Settings.FrequencyCount; k++ )
 			{
-				// MHz to steps: 2490.0 / 0.05 = 49800. The saved list holds steps, and the restore
-				// path multiplies by 0.05.
-				freq = (uint)(Settings.Frequencies[ k ] / 0.05);
+				// MHz to the nearest step: 2490.0 / 0.05 = 49800. The saved list holds steps, and the
+				// restore path multiplies by 0.05 and rounds to the list's two decimals.
+				freq = (uint)Math.Round(Settings.Frequencies[ k ] / 0.05);
 				Toolbox.ToBytes( freq , ref pkt, i );
 				i += 4;
 
@@ -632,7 +632,7 @@ namespace DorvoNia
 			pkt[ i++ ] = (byte)DorvoNia.cmdSetLteFrequency;
 			pkt[ i++ ] = (byte)1;
 
-			uint freq = (uint)((double)Settings.SingleFrequency / 0.05);
+			uint freq = (uint)Math.Round((double)Settings.SingleFrequency / 0.05);
 			Toolbox.ToBytes( freq, ref pkt, i );
 
 			i += 4;
@@ -652,7 +652,7 @@ namespace DorvoNia
 			byte [] pkt = new byte[ DorvoNia.rspGPSData ];
 			pkt[ i++ ] = (byte)DorvoNia.cmdSetSingleParameters;
 
-			uint freq = (uint)((double)Settings.SingleFrequency / 0.05);
+			uint freq = (uint)Math.Round((double)Settings.SingleFrequency / 0.05);
 			Toolbox.ToBytes( freq, ref pkt, i );
 
 			i += 4;
@@ -921,13 +921,13 @@ namespace DorvoNia
 		}
 
 		/// <summary>
-		/// Converts 0.05 MHz steps to MHz, for example 49800 * 0.05 = 2490.0. Matching uses exact
-		/// double equality, and the last matching entry wins. If nothing matches, FrequencyIndex
-		/// keeps its previous value.
+		/// Converts 0.05 MHz steps to MHz, for example 49800 * 0.05 = 2490.0, rounded to the list's
+		/// two decimals so that exact double equality matches it. The last matching entry wins. If
+		/// nothing matches, FrequencyIndex keeps its previous value.
 		/// </summary>
 		private void StoreLteFrequency( byte [] data, uint length )
 		{
-			Settings.CurrentFrequency = (double)( BitConverter.ToUInt32( data, 0 ) ) * 0.05;
+			Settings.CurrentFrequency = Math.Round( (double)( BitConverter.ToUInt32( data, 0 ) ) * 0.05, 2 );
 
 			for ( byte index = 0; index < Settings.FrequencyCount; index++ )
 			{

@@ -88,6 +88,7 @@ namespace DorvoNia
             {
                 double freq = Settings.NewValue / 1000000.0;
                 lbFrequencies.Items.Add(freq.ToString("F02"));
+                WaitingOnAdd = false;
             }
             else
             {

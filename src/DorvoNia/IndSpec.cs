@@ -100,6 +100,7 @@ namespace DorvoNia
         public void Restore()
         {
             LtePortal.SetMode(9, 4); //restore the LTE mode
+            HeaderLoaded = false;
             LtePortal.Attach(new LteDataHandler(NewLteData));
             Dock = DockStyle.Fill;
             Visible = true;
@@ -148,8 +149,8 @@ namespace DorvoNia
                     //title Spec legend
                     if (HeaderLoaded == false)
                     {
-                        // Set from the first loaded frame only. HeaderLoaded is never cleared in
-                        // this class, so later frequency or ID changes do not reach the title.
+                        // Set from the first loaded frame after Restore, which clears HeaderLoaded,
+                        // so each cell opened gets its own title.
                         spec.TopLegendStr = "Spectrum for " + ld.CurrentFrequency + "MHz and ID#" + ld.ID;
                         HeaderLoaded = true;
                     }

@@ -424,6 +424,7 @@ namespace DorvoNia
                 }
                 lte_item.Remove(li);
                 bc.RemoveBar(li.ID);
+                bc.Invalidate();
                 removed = false;
             }
         }

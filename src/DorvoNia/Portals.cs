@@ -143,14 +143,15 @@ namespace DorvoNia
     public static class LTE_LIB
     {
         /// <summary>
-        /// The unit's modes, as DorvoNia's mode constants.
+        /// The unit's modes, as DorvoNia's mode constants. LTE_SINGLE is the mode the
+        /// single-frequency screen's sub-mode (LSM_SINGLE) runs under: LTE_MODE.
         /// </summary>
         public enum LteMODES : byte
         {
             IDLE = DorvoNia.IDLE_MODE,
             SPECTRUM = DorvoNia.SPECTRUM_MODE,
             LTE = DorvoNia.LTE_MODE,
-            LTE_SINGLE = DorvoNia.LTE_SINGLE_MODE
+            LTE_SINGLE = DorvoNia.LTE_MODE
         }
     }
 }

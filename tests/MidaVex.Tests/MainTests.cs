@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -15,9 +16,10 @@ namespace MidaVex.Tests
             return (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
         }
 
-        static Main Start()
+        static Main Start(Unit unit = null)
         {
-            Environment.SetEnvironmentVariable("MIDAVEX_UNIT", null);
+            if (unit == null)
+                Environment.SetEnvironmentVariable("MIDAVEX_UNIT", null);
             Save.Write("ShowInstructions", 0);
             Main m = new Main();
             m.Show();
@@ -32,6 +34,90 @@ namespace MidaVex.Tests
         {
             Field<SlideMenu>(m, "sm").Controls.OfType<Button>().First(b => (int)b.Tag == mode).PerformClick();
             Application.DoEvents();
+        }
+
+        // Presses the visible button with this caption on a screen, waiting up to 3 s for it.
+        static void Click(Control screen, string text)
+        {
+            DateTime until = DateTime.Now.AddSeconds(3);
+            Button b;
+            while ((b = Buttons(screen).FirstOrDefault(x => x.Visible && x.Text == text)) == null && DateTime.Now < until)
+                Application.DoEvents();
+            b.PerformClick();
+            Application.DoEvents();
+        }
+
+        static IEnumerable<Button> Buttons(Control c)
+        {
+            return c.Controls.OfType<Button>().Concat(c.Controls.Cast<Control>().SelectMany(Buttons));
+        }
+
+        // The unit answers each of the records; the program reads them; what it sent since is returned.
+        static byte[] Answer(Main m, Unit unit, params Tuple<byte, byte[]>[] records)
+        {
+            int before = unit.Received().Length;
+            foreach (var r in records)
+                unit.Send(r.Item1, r.Item2);
+            Field<DorvoNia.DorvoNia>(m, "yflte").Port.ReadRecords();
+            return unit.Received().Skip(before).ToArray();
+        }
+
+        // Answers the last mode request with the mode it asked for, then the other records.
+        static byte[] AnswerMode(Main m, Unit unit, params Tuple<byte, byte[]>[] records)
+        {
+            byte mode = RecordTests.LastPacket(unit.Received(), 3)[3];
+            return Answer(m, unit, new[] { Tuple.Create((byte)3, new[] { mode }) }.Concat(records).ToArray());
+        }
+
+        // Starts with a unit, puts 2466.7 MHz in the list, opens LTE and its 2466.70 button, and
+        // feeds cell 32 (sector 2, group 10) on 49334 steps.
+        static Main OpenSingleFrequency(Unit unit, out byte[] chain)
+        {
+            Main m = Start(unit);
+            Settings.Frequencies[0] = 2466.7;
+            Settings.FrequencyCount = 1;
+            Settings.FrequencyListChanged = true;
+            Press(m, 1);
+            Click(Field<LTE>(m, "lte"), "2466.70");
+            chain = AnswerMode(m, unit, Tuple.Create((byte)14, new byte[] { 1 }), Tuple.Create((byte)35, Unit.Bytes((ushort)20000)));
+            Answer(m, unit, Tuple.Create((byte)33, Unit.Bytes(49334u)), Tuple.Create((byte)25, RecordTests.Basic(2, 10, -1600)));
+            return m;
+        }
+
+        [Fact]
+        public void SingleFrequencyScreenSendsItsFrequencyAndBandwidthAndListsItsCells()
+        {
+            using (Unit unit = new Unit())
+            using (Main m = OpenSingleFrequency(unit, out byte[] chain))
+            {
+                byte[] frequency = RecordTests.LastPacket(chain, 14);
+                Assert.Equal(1, frequency[3]);
+                Assert.Equal(49334u, BitConverter.ToUInt32(frequency, 4));
+                Assert.Equal(20000, BitConverter.ToUInt16(RecordTests.LastPacket(chain, 35), 3));
+                RecordTests.LastPacket(chain, 36);
+                List<LteItem> cells = Field<List<LteItem>>(Field<LTE_SINGLE>(m, "ltesf"), "lte_item");
+                Assert.Equal(32, Assert.Single(cells).ID);
+            }
+        }
+
+        [Fact]
+        public void CellIdSendsTheCellsParametersAndMultipathSetsItsFlag()
+        {
+            using (Unit unit = new Unit())
+            using (Main m = OpenSingleFrequency(unit, out byte[] chain))
+            {
+                Click(Field<LTE_SINGLE>(m, "ltesf"), "32");
+                Assert.True(Field<LTE_ID>(m, "lteid").Visible);
+                byte[] id = RecordTests.LastPacket(AnswerMode(m, unit), 34);
+                Assert.Equal(49334u, BitConverter.ToUInt32(id, 3));
+                Assert.Equal(2, id[7]);
+                Assert.Equal(10, BitConverter.ToUInt16(id, 8));
+                Assert.Equal(0, BitConverter.ToUInt16(id, 12));
+
+                Click(Field<LTE_ID>(m, "lteid"), "MULTIPATH");
+                byte[] mp = RecordTests.LastPacket(AnswerMode(m, unit), 34);
+                Assert.Equal(1, BitConverter.ToUInt16(mp, 12));
+            }
         }
 
         [Fact]

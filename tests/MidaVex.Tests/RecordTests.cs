@@ -58,11 +58,11 @@ namespace MidaVex.Tests
             }
         }
 
-        // The last scan packet (cmd 6) in what was sent, with its doubled DLEs made single.
-        static byte[] LastScanPacket(byte[] sent)
+        // The last packet of this command in what was sent, framed, with its doubled DLEs made single.
+        internal static byte[] LastPacket(byte[] sent, byte cmd)
         {
             int i = sent.Length - 3;
-            while (!(sent[i] == 0x10 && sent[i + 1] == 0x02 && sent[i + 2] == 6))
+            while (!(sent[i] == 0x10 && sent[i + 1] == 0x02 && sent[i + 2] == cmd))
                 i--;
             List<byte> packet = new List<byte>();
             for (; i < sent.Length; i++)
@@ -86,14 +86,14 @@ namespace MidaVex.Tests
                 unit.Send(3, DorvoNia.DorvoNia.SPECTRUM_MODE);
                 d.Port.ReadRecords();
                 d.SetCenterFrequency(2430.0);
-                byte[] entered = LastScanPacket(unit.Received());
+                byte[] entered = LastPacket(unit.Received(), 6);
                 int before = unit.Received().Length;
 
                 // Returning to the spectrum screen asks for the mode again; the reply restores the sweep.
                 d.SetMode(DorvoNia.DorvoNia.SPECTRUM_MODE);
                 unit.Send(3, DorvoNia.DorvoNia.SPECTRUM_MODE);
                 d.Port.ReadRecords();
-                byte[] sent = LastScanPacket(unit.Received().Skip(before).ToArray());
+                byte[] sent = LastPacket(unit.Received().Skip(before).ToArray(), 6);
                 Assert.Equal(BitConverter.ToUInt32(entered, 12), BitConverter.ToUInt32(sent, 12));
                 Assert.Equal(BitConverter.ToUInt32(entered, 16), BitConverter.ToUInt32(sent, 16));
                 d.Disconnect();
@@ -142,7 +142,7 @@ namespace MidaVex.Tests
             Assert.True(seen.Lock2D && seen.Lock3D);
         }
 
-        static byte[] Basic(byte sector, ushort group, short rssi)
+        internal static byte[] Basic(byte sector, ushort group, short rssi)
         {
             return Unit.Bytes((ushort)1, (ushort)15, sector, group, (byte)0, (byte)1, (short)0, (short)0, (short)-1600, rssi, (short)-160);
         }
