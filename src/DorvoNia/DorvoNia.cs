@@ -612,7 +612,7 @@ namespace DorvoNia
 			{
 				// MHz to the nearest step: 2490.0 / 0.05 = 49800. The saved list holds steps, and the
 				// restore path multiplies by 0.05 and rounds to the list's two decimals.
-				freq = (uint)Math.Round(Settings.Frequencies[ k ] / 0.05);
+				freq = Rf.StepCount( Settings.Frequencies[ k ] );
 				Toolbox.ToBytes( freq , ref pkt, i );
 				i += 4;
 
@@ -632,7 +632,7 @@ namespace DorvoNia
 			pkt[ i++ ] = (byte)DorvoNia.cmdSetLteFrequency;
 			pkt[ i++ ] = (byte)1;
 
-			uint freq = (uint)Math.Round((double)Settings.SingleFrequency / 0.05);
+			uint freq = Rf.StepCount( Settings.SingleFrequency );
 			Toolbox.ToBytes( freq, ref pkt, i );
 
 			i += 4;
@@ -652,7 +652,7 @@ namespace DorvoNia
 			byte [] pkt = new byte[ DorvoNia.rspGPSData ];
 			pkt[ i++ ] = (byte)DorvoNia.cmdSetSingleParameters;
 
-			uint freq = (uint)Math.Round((double)Settings.SingleFrequency / 0.05);
+			uint freq = Rf.StepCount( Settings.SingleFrequency );
 			Toolbox.ToBytes( freq, ref pkt, i );
 
 			i += 4;
