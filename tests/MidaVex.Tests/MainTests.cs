@@ -65,7 +65,7 @@ namespace MidaVex.Tests
         // Answers the last mode request with the mode it asked for, then the other records.
         static byte[] AnswerMode(Main m, Unit unit, params Tuple<byte, byte[]>[] records)
         {
-            byte mode = RecordTests.LastPacket(unit.Received(), 3)[3];
+            byte mode = Unit.LastPacket(unit.Received(), 3)[3];
             return Answer(m, unit, new[] { Tuple.Create((byte)3, new[] { mode }) }.Concat(records).ToArray());
         }
 
@@ -90,11 +90,11 @@ namespace MidaVex.Tests
             using (Unit unit = new Unit())
             using (Main m = OpenSingleFrequency(unit, out byte[] chain))
             {
-                byte[] frequency = RecordTests.LastPacket(chain, 14);
+                byte[] frequency = Unit.LastPacket(chain, 14);
                 Assert.Equal(1, frequency[3]);
                 Assert.Equal(49334u, BitConverter.ToUInt32(frequency, 4));
-                Assert.Equal(20000, BitConverter.ToUInt16(RecordTests.LastPacket(chain, 35), 3));
-                RecordTests.LastPacket(chain, 36);
+                Assert.Equal(20000, BitConverter.ToUInt16(Unit.LastPacket(chain, 35), 3));
+                Unit.LastPacket(chain, 36);
                 List<LteItem> cells = Field<List<LteItem>>(Field<LTE_SINGLE>(m, "ltesf"), "lte_item");
                 Assert.Equal(32, Assert.Single(cells).ID);
             }
@@ -108,14 +108,14 @@ namespace MidaVex.Tests
             {
                 Click(Field<LTE_SINGLE>(m, "ltesf"), "32");
                 Assert.True(Field<LTE_ID>(m, "lteid").Visible);
-                byte[] id = RecordTests.LastPacket(AnswerMode(m, unit), 34);
+                byte[] id = Unit.LastPacket(AnswerMode(m, unit), 34);
                 Assert.Equal(49334u, BitConverter.ToUInt32(id, 3));
                 Assert.Equal(2, id[7]);
                 Assert.Equal(10, BitConverter.ToUInt16(id, 8));
                 Assert.Equal(0, BitConverter.ToUInt16(id, 12));
 
                 Click(Field<LTE_ID>(m, "lteid"), "MULTIPATH");
-                byte[] mp = RecordTests.LastPacket(AnswerMode(m, unit), 34);
+                byte[] mp = Unit.LastPacket(AnswerMode(m, unit), 34);
                 Assert.Equal(1, BitConverter.ToUInt16(mp, 12));
             }
         }

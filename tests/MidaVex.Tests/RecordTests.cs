@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -58,22 +57,6 @@ namespace MidaVex.Tests
             }
         }
 
-        // The last packet of this command in what was sent, framed, with its doubled DLEs made single.
-        internal static byte[] LastPacket(byte[] sent, byte cmd)
-        {
-            int i = sent.Length - 3;
-            while (!(sent[i] == 0x10 && sent[i + 1] == 0x02 && sent[i + 2] == cmd))
-                i--;
-            List<byte> packet = new List<byte>();
-            for (; i < sent.Length; i++)
-            {
-                packet.Add(sent[i]);
-                if (sent[i] == 0x10 && i + 1 < sent.Length && sent[i + 1] == 0x10)
-                    i++;
-            }
-            return packet.ToArray();
-        }
-
         [Fact]
         public void EnteredSweepSurvivesTheSpectrumModeReply()
         {
@@ -86,14 +69,14 @@ namespace MidaVex.Tests
                 unit.Send(3, DorvoNia.DorvoNia.SPECTRUM_MODE);
                 d.Port.ReadRecords();
                 d.SetCenterFrequency(2430.0);
-                byte[] entered = LastPacket(unit.Received(), 6);
+                byte[] entered = Unit.LastPacket(unit.Received(), 6);
                 int before = unit.Received().Length;
 
                 // Returning to the spectrum screen asks for the mode again; the reply restores the sweep.
                 d.SetMode(DorvoNia.DorvoNia.SPECTRUM_MODE);
                 unit.Send(3, DorvoNia.DorvoNia.SPECTRUM_MODE);
                 d.Port.ReadRecords();
-                byte[] sent = LastPacket(unit.Received().Skip(before).ToArray(), 6);
+                byte[] sent = Unit.LastPacket(unit.Received().Skip(before).ToArray(), 6);
                 Assert.Equal(BitConverter.ToUInt32(entered, 12), BitConverter.ToUInt32(sent, 12));
                 Assert.Equal(BitConverter.ToUInt32(entered, 16), BitConverter.ToUInt32(sent, 16));
                 d.Disconnect();

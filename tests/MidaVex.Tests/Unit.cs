@@ -36,6 +36,22 @@ namespace MidaVex.Tests
             return frame.ToArray();
         }
 
+        // The last packet of this command in what was sent, framed, with its doubled DLEs made single.
+        public static byte[] LastPacket(byte[] sent, byte cmd)
+        {
+            int i = sent.Length - 3;
+            while (!(sent[i] == 0x10 && sent[i + 1] == 0x02 && sent[i + 2] == cmd))
+                i--;
+            List<byte> packet = new List<byte>();
+            for (; i < sent.Length; i++)
+            {
+                packet.Add(sent[i]);
+                if (sent[i] == 0x10 && i + 1 < sent.Length && sent[i + 1] == 0x10)
+                    i++;
+            }
+            return packet.ToArray();
+        }
+
         public void Send(byte id, params byte[] payload)
         {
             using (FileStream fs = new FileStream(Path.Combine(Folder, "from-unit"), FileMode.Append))
