@@ -351,11 +351,11 @@ namespace DorvoNia
                         Settings.LastSpanHz = Settings.SpanHz;
                     Update1Needed = true;
                 }
-                if (Update1Needed)
+                if (Update1Needed || Settings.StartHz != Settings.CenterHz - Settings.SpanHz/2.0 || Settings.StopHz != Settings.CenterHz + Settings.SpanHz/2.0)
                 {
                     // For example, centre 2400 MHz and span 20 MHz give start 2390 MHz and stop
-                    // 2410 MHz. Update1Needed is cleared only by timer1, so this recomputes on
-                    // every chunk until the next tick.
+                    // 2410 MHz. Besides every chunk until timer1's next tick, this runs on any
+                    // chunk whose centre and span no longer match START and STOP.
                     Settings.StartHz = Settings.CenterHz - Settings.SpanHz/2.0;
                     Settings.StopHz = Settings.CenterHz + Settings.SpanHz/2.0;
                     Update2Needed = true;

@@ -121,6 +121,30 @@ namespace MidaVex.Tests
         }
 
         [Fact]
+        public void StartAndStopFollowAnEnteredCentreWhenTheRefreshComesBeforeItsSweep()
+        {
+            using (Unit unit = new Unit())
+            using (Main m = Start(unit))
+            {
+                Spectrum sp = Field<Spectrum>(m, "sp");
+                Action tick = () => sp.GetType().GetMethod("timer1_Tick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(sp, new object[] { null, EventArgs.Empty });
+                Answer(m, unit, Tuple.Create((byte)7, Unit.Bytes((ushort)1, 48000u, 50000u)));
+                Press(m, 0);
+                AnswerMode(m, unit, Tuple.Create((byte)19, RecordTests.Spectrum(12, 49000, 1000, 160, 49000, -90)));
+                Click(sp, "FREQUENCY");
+                Click(sp, "CENTER");
+                foreach (string key in new[] { "2", "4", "3", "0", "ENTER" })
+                    Click(Field<NumericEntry>(m, "ne"), key);
+                tick();
+                Answer(m, unit, Tuple.Create((byte)19, RecordTests.Spectrum(12, 48100, 1000, 160, 48100, -90)));
+                tick();
+                ListBox lines = Field<ListBox>(sp, "lbSpectrumInfo2");
+                Assert.Equal("START : 2405.0000 MHz", lines.Items[0]);
+                Assert.Equal("STOP  : 2455.0000 MHz", lines.Items[1]);
+            }
+        }
+
+        [Fact]
         public void StartShowsNoUnitAndTheMenuOpensTheModes()
         {
             using (Main m = Start())

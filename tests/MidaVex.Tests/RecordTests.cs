@@ -12,7 +12,7 @@ namespace MidaVex.Tests
     [Collection("unit")]
     public class RecordTests
     {
-        static byte[] Spectrum(ushort flags, uint start, uint bins, ushort samples, uint first, params short[] rssi)
+        internal static byte[] Spectrum(ushort flags, uint start, uint bins, ushort samples, uint first, params short[] rssi)
         {
             return Unit.Bytes(flags, (short)-80, (ushort)0, (short)-40, (byte)1, start, bins, (ushort)1, samples, first, (ushort)rssi.Length)
                 .Concat(rssi.SelectMany(r => BitConverter.GetBytes(r))).ToArray();
