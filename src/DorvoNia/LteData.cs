@@ -100,7 +100,7 @@ namespace DorvoNia
 		/// <summary>
 		/// Parses a run of tagged records, each a 2-byte ID, a 2-byte length, then a payload.
 		/// BitConverter reads in machine byte order, so the record is taken as little-endian on
-		/// Windows. The cursor advances by the bytes each case consumes, not by EL.
+		/// Windows. After each record the cursor moves on by EL, whatever the case consumed.
 		/// </summary>
 		public void Load(byte[] data, uint length)
 		{
@@ -132,6 +132,7 @@ namespace DorvoNia
                     {
                         break;
                     }
+                    int end = (int)Math.Min(p + EL, length);
                     switch (EID)
                     {
                         case LteData.EID_BASIC_INFO:                       // 小区参数
@@ -166,18 +167,18 @@ namespace DorvoNia
                         case LteData.EID_MULTIPATH:
                             MultipathLoaded = true;
                             // Holds 64 pairs of 16-bit re/im values, 256 bytes in all. A short
-                            // buffer stops the loop and leaves the later entries as they were.
+                            // record stops the loop and leaves the later entries as they were.
                             for (i = 0; i < 64; i++)                         // CIR
                             {
                                 Mp[i].re = BitConverter.ToInt16(data, p);
                                 p += 2;
-                                if (p > length - 1 || p >= length)
+                                if (p > end - 1 || p >= end)
                                 {
                                     break;
                                 }
                                 Mp[i].im = BitConverter.ToInt16(data, p);
                                 p += 2;
-                                if (p > length - 1)
+                                if (p > end - 1)
                                 {
                                     break;
                                 }
@@ -193,7 +194,7 @@ namespace DorvoNia
                                 Spec[i] = BitConverter.ToInt16(data, p);
                                 SpecTotal += Spec[i];
                                 p += 2;
-                                if (p > length - 1)
+                                if (p > end - 1)
                                 {
                                     break;
                                 }
@@ -203,6 +204,7 @@ namespace DorvoNia
                             break;
 
                     }	// switch
+                    p = end;
                 }	// while
             }
             catch

@@ -131,6 +131,28 @@ namespace MidaVex.Tests
         }
 
         [Fact]
+        public void LteRecordSkipsEachPayloadByItsLength()
+        {
+            DorvoNia.DorvoNia d = new DorvoNia.DorvoNia();
+            LteData seen = null;
+            d.OnLteData += (s, l) => seen = l;
+            // An unknown record, basic info two bytes longer than its fields, a two-sample cell
+            // spectrum, then one multipath pair.
+            byte[] r = Unit.Bytes((ushort)9, (ushort)4, (ushort)1, (ushort)0xFF)
+                .Concat(Basic(2, 10, -1600).Select((b, i) => i == 2 ? (byte)17 : b)).Concat(Unit.Bytes((short)7))
+                .Concat(Unit.Bytes((ushort)3, (ushort)4, (short)-50, (short)-60))
+                .Concat(Unit.Bytes((ushort)2, (ushort)4, (short)300, (short)-400)).ToArray();
+            d.ProcessRecord(25, r, (uint)r.Length);
+            Assert.Equal(32, seen.ID);
+            Assert.Equal(-1600, seen.RSSI);
+            Assert.Equal(-110, seen.SpecTotal);
+            Assert.True(seen.MultipathLoaded);
+            Assert.Equal(300, seen.Mp[0].re);
+            Assert.Equal(-400, seen.Mp[0].im);
+            Assert.Equal(0, seen.Mp[1].re);
+        }
+
+        [Fact]
         public void LogHoldsTheHeaderTheListAndEachRecordAsSent()
         {
             string file = Path.GetTempFileName();
