@@ -111,7 +111,9 @@ namespace DorvoNia
 
         public void ClearBars()
         {
+            DataLock.WaitOne();
             DataPoints.Clear();
+            DataLock.ReleaseMutex();
         }
 
         public void AddBar(int index, int value, Color color)
@@ -197,7 +199,7 @@ namespace DorvoNia
             // the first resize replaces it.
             Graphics g = Graphics.FromImage(MemBmp);
             ThisPen = BrightWhite;
-            g.FillRectangle(new SolidBrush(Color.Black), ClientRectangle);
+            g.FillRectangle(Brushes.Black, ClientRectangle);
             g.DrawRectangle(White, ClientRectangle);
             DrawGrid(g);
             DrawData(g);
@@ -241,9 +243,9 @@ namespace DorvoNia
             //Check if the hlines are turned on, otherwise just draw a border box
             if (hlines)
             {
-                // The pixel size is a 25th of the plot height, which is 19 at 520 high. Below 25
-                // px it is zero, which Font rejects.
-                Font tf = new Font(FontFamily.GenericMonospace, height / 25, FontStyle.Regular, GraphicsUnit.Pixel);
+                // The pixel size is a 25th of the plot height, which is 19 at 520 high, and at
+                // least 1, since Font rejects zero.
+                Font tf = new Font(FontFamily.GenericMonospace, Math.Max(height / 25, 1), FontStyle.Regular, GraphicsUnit.Pixel);
                 int d = 0;
                 for (int i = 0; i <= 10; i++)
                 {
@@ -270,36 +272,42 @@ namespace DorvoNia
             string s="";
             
             DataLock.WaitOne();
-            
-            SolidBrush brush = null;
-            Pen pen = null;
-            Rectangle r;
-            foreach (DataPoint d in DataPoints)
+            try
             {
-                brush = new SolidBrush(d.color);
-                x = (int)(DataToGridX((uint)d.p.X));
-                y = (int)(DataToGridY(d.p.Y));
-                // Each bar is 5 px wide and runs from its value down to GridBottom. DataToGridY
-                // clamps y, so the height is never negative.
-                g.FillRectangle(brush, x, y, 5, GridBottom-y);
+                SolidBrush brush = null;
+                Pen pen = null;
+                Rectangle r;
+                foreach (DataPoint d in DataPoints)
+                {
+                    brush = new SolidBrush(d.color);
+                    x = (int)(DataToGridX((uint)d.p.X));
+                    y = (int)(DataToGridY(d.p.Y));
+                    // Each bar is 5 px wide and runs from its value down to GridBottom. DataToGridY
+                    // clamps y, so the height is never negative.
+                    g.FillRectangle(brush, x, y, 5, GridBottom-y);
 
-                // The label box is centred on the bar, a seventh of the width wide and a tenth of
-                // the height tall, and sits directly above the bar's top.
-                r = new Rectangle((int)x - Width/14, (int)y - Height/10, Width/7, Height/10);
+                    // The label box is centred on the bar, a seventh of the width wide and a tenth of
+                    // the height tall, and sits directly above the bar's top.
+                    r = new Rectangle((int)x - Width/14, (int)y - Height/10, Width/7, Height/10);
 
-                g.FillRectangle(Brushes.Black, r);
-                pen = new Pen(Brushes.Lime, 2);
-                g.DrawRectangle(pen, r);
+                    g.FillRectangle(Brushes.Black, r);
+                    pen = new Pen(Brushes.Lime, 2);
+                    g.DrawRectangle(pen, r);
 
-                ThisFont = new Font(FontFamily.GenericMonospace, 4*r.Height / 10, FontStyle.Regular, GraphicsUnit.Pixel);
+                    ThisFont = new Font(FontFamily.GenericMonospace, 4*r.Height / 10, FontStyle.Regular, GraphicsUnit.Pixel);
 
-                s = "ID " + d.p.X;
-                ThisFont = Toolbox.MaxFont(4, 14, r.Size, s, ThisFont);
+                    s = "ID " + d.p.X;
+                    ThisFont = Toolbox.MaxFont(4, 14, r.Size, s, ThisFont);
 
-                g.DrawString(s, ThisFont, Brushes.Lime, r, sf);
+                    g.DrawString(s, ThisFont, Brushes.Lime, r, sf);
+                    brush.Dispose();
+                    pen.Dispose();
+                }
             }
-            
-            DataLock.ReleaseMutex();
+            finally
+            {
+                DataLock.ReleaseMutex();
+            }
         }
         
         private long DataToGridX(uint x)
@@ -374,10 +382,12 @@ namespace DorvoNia
             // bitmap and grid.
             if (Width > 0 && Height > 0)
             {
+                MemBmp.Dispose();
                 MemBmp = new Bitmap(Width, Height);
 
-                GridTop = 10;
-                GridBottom = Height - 10;
+                // The same margins as DrawGrid, so each bar's top meets its value's label line.
+                GridTop = 20;
+                GridBottom = Height - 20;
                 GridLeft = (uint)Width / 10;
                 GridRight = (uint)(Width - 10);
                 // Negative, because screen y grows downward while DataTop is the larger value.

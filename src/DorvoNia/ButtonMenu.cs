@@ -73,13 +73,13 @@ namespace DorvoNia
         //the following function is used to create the given amount of buttons all at once, replacing the previous list
         public void AddButtons(int count)
         {
+            foreach (Button b in BtnList)
+                b.Dispose();
             BtnList.Clear();
             for (int i = 0; i < count; i++)
                 AddButton("");
-            // ArrangeModes still sees the previous ActiveButtons, so the new count takes effect on
-            // the next arrange, such as a resize.
-            ArrangeModes();
             ActiveButtons = BtnList.Count;
+            ArrangeModes();
         }
         /// <summary>
         /// The setter recolours existing buttons. Buttons added later pick up the stored value in
@@ -142,9 +142,7 @@ namespace DorvoNia
             b.Enabled = false;
             b.TextAlign = ContentAlignment.MiddleCenter;
             b.FlatAppearance.BorderSize = 3;
-            // New buttons take the text colour as their border colour, so BorderColor must be set
-            // after the buttons are added to reach them.
-            b.FlatAppearance.BorderColor = fore_color;
+            b.FlatAppearance.BorderColor = border_color;
             b.FlatStyle = FlatStyle.Flat;
 
             b.Font = f;
@@ -225,14 +223,15 @@ namespace DorvoNia
         }
         protected virtual void OnReturn(ReturnEventArgs e)
         {
-            // Needs a Return subscriber, because invoking the event with none throws.
-            Return(this, e);
+            if (Return != null)
+                Return(this, e);
         }
 
         private void ButtonMenu_Paint(object sender, PaintEventArgs e)
         {
             Graphics g = e.Graphics;
-            Toolbox.DrawRoundRect(g, new Pen(border_color, 5), 10, 10, Width - 20, Height - 20, 20);
+            using (Pen p = new Pen(border_color, 5))
+                Toolbox.DrawRoundRect(g, p, 10, 10, Width - 20, Height - 20, 20);
         }
 
     }

@@ -44,6 +44,9 @@ namespace DorvoNia
         public MultipathGrid()
         {
             InitializeComponent();
+            this.GridRangeY = (this.GridTop - this.GridBottom);
+            this.DataRangeX = (this.DataRight - this.DataLeft);
+            this.DataRangeY = (this.DataTop - this.DataBottom);
             sfv = new StringFormat(StringFormatFlags.DirectionVertical);
             sfv.LineAlignment = StringAlignment.Center;
             sfv.Alignment = StringAlignment.Center;
@@ -415,6 +418,7 @@ namespace DorvoNia
             // minimised or hibernated.
             if (this.Width > 0 && this.Height > 0)
             {
+                MemBmp.Dispose();
                 MemBmp = new Bitmap(this.Width, this.Height);
 
                 // Same fractions as Grid_Paint, so the trace and the drawn grid coincide.
@@ -467,7 +471,8 @@ namespace DorvoNia
         public event SlideEventHandler Slide;
         protected virtual void OnSlide(SlideEventArgs e)
         {
-            Slide(this, e);
+            if (Slide != null)
+                Slide(this, e);
         }
 
         private void MultipathGrid_MouseDown(object sender, MouseEventArgs e)

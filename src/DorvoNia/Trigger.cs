@@ -102,8 +102,10 @@ namespace DorvoNia
             TriggerDelay.Font = f;
             TriggerDelay.Value = Settings.TriggerDelay;
 
-            // From here on, Trigger_Resize may position the controls created above.
+            // From here on, Trigger_Resize may position the controls created above, and it places
+            // them now for the size the screen already has.
             Loaded = true;
+            Trigger_Resize(this, EventArgs.Empty);
 
             
         }
