@@ -12,6 +12,7 @@ namespace DorvoNia
     {
         private const int PAGE_NONE = -1;
         private const int PAGE_MAIN = 0;
+        private const int ID_BUTTONS = 16;
         
         /// <summary>
         /// There are 50 pages of 5 button labels, and only page 0 is filled.
@@ -177,7 +178,7 @@ namespace DorvoNia
             cm.Height = Height - 20;
             // There are up to 16 ID buttons, and none are active until LoadIDS runs on the first
             // tick.
-            cm.AddButtons(16);
+            cm.AddButtons(ID_BUTTONS);
             cm.ActiveButtons = 0;
             cm.BorderColor = Color.FromArgb(0, 0xff, 0);
             cm.ForeColor = Color.FromArgb(0, 0xff, 0);
@@ -275,15 +276,21 @@ namespace DorvoNia
         private void ProcessIDPress(int index)
         {
             ItemLock.WaitOne();
-            Settings.SingleID = lte_item[index].ID;
-            // The scaled value is truncated. Example: 751.03 × 20 = 15020.6 is stored as 15020.
-            SingleParms.Frequency = (uint)(lte_item[index].frequency * 20.0);
-            SingleParms.Group = lte_item[index].Group;
-            SingleParms.Sector = lte_item[index].Sector;
-            SingleParms.CyclicPrefix = lte_item[index].CyclicPrefix;
-            SingleParms.MultiplexType = lte_item[index].MultiplexType;
-            OnReturn(new ReturnEventArgs(14));
-            ItemLock.ReleaseMutex();
+            try
+            {
+                Settings.SingleID = lte_item[index].ID;
+                // The scaled value is truncated. Example: 751.03 × 20 = 15020.6 is stored as 15020.
+                SingleParms.Frequency = (uint)(lte_item[index].frequency * 20.0);
+                SingleParms.Group = lte_item[index].Group;
+                SingleParms.Sector = lte_item[index].Sector;
+                SingleParms.CyclicPrefix = lte_item[index].CyclicPrefix;
+                SingleParms.MultiplexType = lte_item[index].MultiplexType;
+                OnReturn(new ReturnEventArgs(14));
+            }
+            finally
+            {
+                ItemLock.ReleaseMutex();
+            }
         }
 
         private void LoadButtons(int page)
@@ -300,9 +307,12 @@ namespace DorvoNia
             int i = 0;
             foreach (LteItem l in lte_item)
             {
+                // Cells past the last ID button are listed and charted but get no button.
+                if (i == ID_BUTTONS)
+                    break;
                 cm.UpdateButton(i++, l.ID.ToString());
             }
-            cm.ActiveButtons = lte_item.Count;
+            cm.ActiveButtons = i;
             cm.ArrangeModes();
         }
 
@@ -337,28 +347,34 @@ namespace DorvoNia
         private void timer1_Tick(object sender, EventArgs e)
         {
             ItemLock.WaitOne();
-            lb.Items.Clear();
-            lb.Items.Add(("Frequency = " + Settings.SingleFrequency.ToString("F02") + " MHz"));
-            lb.Items.Add("Cell ID\tGroup\tSector\tBW\tRSSP\tRSSI\tRSRQ");
-            // Cells silent for more than 5 seconds are dropped before the rows are built, so the
-            // list, bars and ID buttons all agree.
-            WatchDog(5);
-            ushort bw;
-            foreach (LteItem l in lte_item)
+            try
             {
-                // Integer division drops any fraction, so 1400 would display as 1.
-                bw = (ushort)(Settings.LteBandwidth / 1000);
-                string line = l.ID + "\t" +
-                              l.Group + "\t" +
-                              l.Sector + "\t" +
-                              bw + "\t" +
-                              l.rssp.ToString("F01") + "\t" +
-                              l.rssi.ToString("F01") + "\t" +
-                              l.rsrq.ToString("F01");
-                lb.Items.Add(line);
+                lb.Items.Clear();
+                lb.Items.Add(("Frequency = " + Settings.SingleFrequency.ToString("F02") + " MHz"));
+                lb.Items.Add("Cell ID\tGroup\tSector\tBW\tRSSP\tRSSI\tRSRQ");
+                // Cells silent for more than 5 seconds are dropped before the rows are built, so
+                // the list, bars and ID buttons all agree.
+                WatchDog(5);
+                ushort bw;
+                foreach (LteItem l in lte_item)
+                {
+                    // Integer division drops any fraction, so 1400 would display as 1.
+                    bw = (ushort)(Settings.LteBandwidth / 1000);
+                    string line = l.ID + "\t" +
+                                  l.Group + "\t" +
+                                  l.Sector + "\t" +
+                                  bw + "\t" +
+                                  l.rssp.ToString("F01") + "\t" +
+                                  l.rssi.ToString("F01") + "\t" +
+                                  l.rsrq.ToString("F01");
+                    lb.Items.Add(line);
+                }
+                LoadIDS();
             }
-            LoadIDS();
-            ItemLock.ReleaseMutex();
+            finally
+            {
+                ItemLock.ReleaseMutex();
+            }
         }
 
         public void ClearLteItems()
@@ -432,8 +448,8 @@ namespace DorvoNia
         private void LTE_SINGLE_Paint(object sender, PaintEventArgs e)
         {
             Graphics g = e.Graphics;
-            Pen p = new Pen(Color.Lime, 5);
-            Toolbox.DrawRoundRect(g,p, 20, 20, Width - 40, Height-40, 20);
+            using (Pen p = new Pen(Color.Lime, 5))
+                Toolbox.DrawRoundRect(g,p, 20, 20, Width - 40, Height-40, 20);
         }
 
         protected override void Dispose(bool disposing)

@@ -47,6 +47,12 @@ namespace MidaVex.Tests
             Application.DoEvents();
         }
 
+        // Runs a screen's once-a-second refresh now.
+        static void Tick(Control screen)
+        {
+            screen.GetType().GetMethod("timer1_Tick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(screen, new object[] { null, EventArgs.Empty });
+        }
+
         static IEnumerable<Button> Buttons(Control c)
         {
             return c.Controls.OfType<Button>().Concat(c.Controls.Cast<Control>().SelectMany(Buttons));
@@ -121,13 +127,45 @@ namespace MidaVex.Tests
         }
 
         [Fact]
+        public void SingleFrequencyScreenListsEveryCellAndGivesAButtonToAsManyAsFit()
+        {
+            using (Unit unit = new Unit())
+            using (Main m = OpenSingleFrequency(unit, out byte[] chain))
+            {
+                LTE_SINGLE single = Field<LTE_SINGLE>(m, "ltesf");
+                Answer(m, unit, Enumerable.Range(11, 16).Select(g => Tuple.Create((byte)25, RecordTests.Basic(0, (ushort)g, -1600))).ToArray());
+                Tick(single);
+                Assert.Equal(2 + 17, Field<ListBox>(single, "lb").Items.Count);
+                Assert.Equal(16, Field<ButtonMenu>(single, "cm").ActiveButtons);
+            }
+        }
+
+        [Fact]
+        public void AnAddedFrequencyIsListedOnceWhenTheListIsOpenedAgain()
+        {
+            using (Main m = Start())
+            {
+                Settings.Frequencies[0] = 2490.0;
+                Settings.FrequencyCount = 1;
+                Press(m, 1);
+                Click(Field<LTE>(m, "lte"), "FREQ LIST");
+                FrequencyList fl = Field<FrequencyList>(m, "fl");
+                Click(fl, "ADD");
+                foreach (string key in new[] { "2", "4", "6", "6", ".", "7", "ENTER" })
+                    Click(Field<NumericEntry>(m, "ne"), key);
+                Click(fl, "RETURN");
+                Click(Field<LTE>(m, "lte"), "FREQ LIST");
+                Assert.Equal(new[] { "2490.00", "2466.70" }, Field<ListBox>(fl, "lbFrequencies").Items.Cast<string>());
+            }
+        }
+
+        [Fact]
         public void StartAndStopFollowAnEnteredCentreWhenTheRefreshComesBeforeItsSweep()
         {
             using (Unit unit = new Unit())
             using (Main m = Start(unit))
             {
                 Spectrum sp = Field<Spectrum>(m, "sp");
-                Action tick = () => sp.GetType().GetMethod("timer1_Tick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(sp, new object[] { null, EventArgs.Empty });
                 Answer(m, unit, Tuple.Create((byte)7, Unit.Bytes((ushort)1, 48000u, 50000u)));
                 Press(m, 0);
                 AnswerMode(m, unit, Tuple.Create((byte)19, RecordTests.Spectrum(12, 49000, 1000, 160, 49000, -90)));
@@ -135,9 +173,9 @@ namespace MidaVex.Tests
                 Click(sp, "CENTER");
                 foreach (string key in new[] { "2", "4", "3", "0", "ENTER" })
                     Click(Field<NumericEntry>(m, "ne"), key);
-                tick();
+                Tick(sp);
                 Answer(m, unit, Tuple.Create((byte)19, RecordTests.Spectrum(12, 48100, 1000, 160, 48100, -90)));
-                tick();
+                Tick(sp);
                 ListBox lines = Field<ListBox>(sp, "lbSpectrumInfo2");
                 Assert.Equal("START : 2405.0000 MHz", lines.Items[0]);
                 Assert.Equal("STOP  : 2455.0000 MHz", lines.Items[1]);
