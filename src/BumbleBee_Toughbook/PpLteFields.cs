@@ -218,7 +218,8 @@ namespace BumbleBee_Toughbook
         {
             Graphics g = e.Graphics;
 
-            Toolbox.DrawRoundRect(g, new Pen(Color.White, 5), 20, 20, Width - 40, Height - 40, 20);
+            using (Pen p = new Pen(Color.White, 5))
+                Toolbox.DrawRoundRect(g, p, 20, 20, Width - 40, Height - 40, 20);
         }
 
         private void SaveFieldSettings()

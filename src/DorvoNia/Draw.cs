@@ -28,9 +28,12 @@ namespace DorvoNia
             arrow.AddLine(fy , 10, fy + 20, 0);
             arrow.AddLine(fy , 10, fy,-10);
             g.FillPath(b, arrow);
-            g.FillEllipse(new SolidBrush(Color.Gray), fy-3, -10, 6, 20);
+            g.FillEllipse(Brushes.Gray, fy-3, -10, 6, 20);
             g.DrawEllipse(blackPen,fy-3,-10,6,20);
             g.DrawLine(blackPen, 0f, 0f, fy, 0f);
+            blackPen.Dispose();
+            b.Dispose();
+            arrow.Dispose();
 
             // Undo rotation before translation, the reverse of the order applied above.
             g.RotateTransform(deg);

@@ -227,14 +227,17 @@ namespace DorvoNia
             if (lbFrequencies.Height > 10)
             {
                 Font f = new Font(FontFamily.GenericMonospace, Math.Max(lbFrequencies.Height / 15, 20), FontStyle.Regular, GraphicsUnit.Pixel);
+                Font old = lbFrequencies.Font;
                 lbFrequencies.Font = f;
+                old.Dispose();
             }
         }
 
         private void FrequencyList_Paint(object sender, PaintEventArgs e)
         {
             Graphics g = e.Graphics;
-            Toolbox.DrawRoundRect(g, new Pen(Color.Lime, 5), 20, 20, this.Width - 40, this.Height - 40, 20);
+            using (Pen p = new Pen(Color.Lime, 5))
+                Toolbox.DrawRoundRect(g, p, 20, 20, this.Width - 40, this.Height - 40, 20);
         }
     }
 }

@@ -169,10 +169,12 @@ namespace DorvoNia
         private void Gps_Paint(object sender, PaintEventArgs e)
         {
             Graphics g = e.Graphics;
-            Pen p = new Pen(Brushes.Yellow, 5);
-            Toolbox.EnclosingRoundRect(g, p, ledGPS);
+            using (Pen p = new Pen(Brushes.Yellow, 5))
+            {
+                Toolbox.EnclosingRoundRect(g, p, ledGPS);
 
-            Toolbox.DrawRoundRect(g, new Pen(Color.Yellow, 5), 20, 20, Width - 40, Height - 40, 20);
+                Toolbox.DrawRoundRect(g, p, 20, 20, Width - 40, Height - 40, 20);
+            }
 
 
         }

@@ -211,6 +211,10 @@ namespace DorvoNia
                 if (!string.IsNullOrEmpty(GridString[i]))
                     g.DrawString(GridString[i], LegendFont, legend, GridLeft + 5, GridTop + (i - 1) * (GridBottom - GridTop) / 10);
             }
+            legend.Dispose();
+            far.Dispose();
+            centre.Dispose();
+            gridPen.Dispose();
         }
 
         private void DrawTrace(Graphics g, Pen p, int[] values)

@@ -249,7 +249,8 @@ namespace DorvoNia
         private void IndSpec_Paint(object sender, PaintEventArgs e)
         {
             Graphics g = e.Graphics;
-            Toolbox.DrawRoundRect(g, new Pen(Color.Aquamarine, 5), 20, 20, Width - 40, Height - 40, 20);
+            using (Pen p = new Pen(Color.Aquamarine, 5))
+                Toolbox.DrawRoundRect(g, p, 20, 20, Width - 40, Height - 40, 20);
         }
 
         private void IndSpec_Resize(object sender, EventArgs e)

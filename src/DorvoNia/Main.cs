@@ -82,8 +82,8 @@ namespace DorvoNia
 	        String strText = "MIDAVEX LTE ANALYZER " + yflte.ToBandString();
 
             g.DrawString(strText, font, Brushes.White, clientRect, drawFormat);
-
-
+            font.Dispose();
+            drawFormat.Dispose();
         }
 
         private void Main_Load(object sender, EventArgs e)
@@ -594,6 +594,7 @@ namespace DorvoNia
                 yflte.ToPowerString(out strText, out color);
                 Brush brush = new SolidBrush(color);
                 g.DrawString(strText, font, brush, clientRect, drawFormat);
+                brush.Dispose();
                 if (color == Color.Red)
                 {
                     FlashMode = true;
@@ -608,7 +609,8 @@ namespace DorvoNia
             clientRect.Width = (Width * 10) / 100;
             strText = Log.GetStatusString();
             color = Log.GetColor();
-            g.DrawString(strText, font, new SolidBrush(color), clientRect, drawFormat);
+            using (Brush brush = new SolidBrush(color))
+                g.DrawString(strText, font, brush, clientRect, drawFormat);
 
             //Log bytes
             if (Log.LogStatus == 2)
@@ -616,7 +618,8 @@ namespace DorvoNia
                 clientRect.X = (Width * 61) / 100;
                 clientRect.Width = (Width * 20) / 100;
                 strText = Log.Bytes + " bytes";
-                g.DrawString(strText, font, new SolidBrush(color), clientRect, drawFormat);
+                using (Brush brush = new SolidBrush(color))
+                    g.DrawString(strText, font, brush, clientRect, drawFormat);
             }
 
             //Time on Right
@@ -628,8 +631,8 @@ namespace DorvoNia
             // are always two digits.
             strText = dt.Hour.ToString() + ":" + dt.Minute.ToString("D02") + ":" + dt.Second.ToString("D02");
             g.DrawString(strText, font, Brushes.White, clientRect, drawFormat);
-
-
+            font.Dispose();
+            drawFormat.Dispose();
         }
 
         /// <summary>

@@ -65,7 +65,8 @@ namespace DorvoNia
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
-            Toolbox.DrawRoundRect(e.Graphics, new Pen(FrameColor, 5), 20, 20, Width - 40, Height - 40, 20);
+            using (Pen p = new Pen(FrameColor, 5))
+                Toolbox.DrawRoundRect(e.Graphics, p, 20, 20, Width - 40, Height - 40, 20);
         }
 
         protected override void OnResize(EventArgs e)

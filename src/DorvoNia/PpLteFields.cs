@@ -196,7 +196,8 @@ namespace DorvoNia {
 
         private void Fields_Paint(object sender, PaintEventArgs e) {
             Graphics g = e.Graphics;
-            Toolbox.DrawRoundRect(g, new Pen(Color.White, 5), 20, 20, Width - 40, Height - 40, 20);
+            using (Pen p = new Pen(Color.White, 5))
+                Toolbox.DrawRoundRect(g, p, 20, 20, Width - 40, Height - 40, 20);
         }
 
         #endregion

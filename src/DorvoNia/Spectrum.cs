@@ -69,8 +69,8 @@ namespace DorvoNia
         {
             Graphics gr = e.Graphics;           
             
-            Pen rectpen = new Pen(Color.Yellow, 5);
-            Toolbox.DrawRoundRect(gr, rectpen, 20, 20, Width-40, Height-40, (float)20);
+            using (Pen rectpen = new Pen(Color.Yellow, 5))
+                Toolbox.DrawRoundRect(gr, rectpen, 20, 20, Width-40, Height-40, (float)20);
         }
 
         private void Spectrum_Load(object sender, EventArgs e)
