@@ -817,7 +817,7 @@ namespace DorvoNia
 			pkt[ 0 ] = (byte)DorvoNia.cmdSetScanData;
 
 			if ( Port != null )
-				Port.Write( pkt, (uint)( end + 1 ) );
+				Port.Write( pkt, (uint)end );
 
 			if ( Save.Open() == 0 )
 			{
