@@ -111,7 +111,6 @@ namespace BumbleBee_Toughbook
             uint length;
             short offs;
             int i;
-            LogStatus = LS_OPEN;
 
 
             if (WriteMode == WM_OVERWRITE)
@@ -159,6 +158,8 @@ namespace BumbleBee_Toughbook
                 fs = new FileStream(FileName, FileMode.Append);
                 LogFile = new BinaryWriter(fs);
             }
+            // Open only once the file is; a file that cannot be opened leaves the log closed.
+            LogStatus = LS_OPEN;
 
             // One count byte plus 16 entries of 4 bytes is 65. All 16 entries are written whatever
             // the reported length.

@@ -40,18 +40,13 @@ namespace BumbleBee_Toughbook
                     if (status == FTD2XX.FT_STATUS.FT_OK)
                     {
                         // RTS is dropped before the line is configured and raised only after baud,
-                        // data format and flow control succeed; any failed step ends Connect with
-                        // false and the handle left open.
-                        if (!ClrRts())
+                        // data format and flow control succeed; any failed step closes the handle
+                        // and ends Connect with false.
+                        if (!ClrRts() || !SetBaudRate(BAUD_RATE) || !SetDataParms() || !SetFlowControl() || !SetRts())
+                        {
+                            FTD2XX.Close(ftHandle);
                             return false;
-                        if (!SetBaudRate(BAUD_RATE))
-                            return false;
-                        if (!SetDataParms())
-                            return false;
-                        if (!SetFlowControl())
-                            return false;
-                        if (!SetRts())
-                            return false;
+                        }
 
                         // Only the first matching device that opens is used; later matches are
                         // ignored.

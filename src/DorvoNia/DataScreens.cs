@@ -257,7 +257,15 @@ namespace DorvoNia
                     if (Log.FileName == "")
                         MessageBox.Show("Choose a log file first (FILE).");
                     else if (Log.LogStatus != Log.LS_OPEN)
-                        Log.Open();
+                    {
+                        // A file that cannot be opened (its folder or drive gone, no rights)
+                        // leaves the log closed and says why.
+                        try { Log.Open(); }
+                        catch (Exception e) when (e is IOException || e is UnauthorizedAccessException)
+                        {
+                            MessageBox.Show(e.Message);
+                        }
+                    }
                     break;
                 case 3:
                     if (Log.LogStatus == Log.LS_OPEN)
