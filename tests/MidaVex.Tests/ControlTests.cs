@@ -26,6 +26,7 @@ namespace MidaVex.Tests
                 bm.AddButtons(1);
                 Button b0 = Assert.Single(bm.Controls.OfType<Button>());
                 Assert.Equal(200, b0.Height);
+                // Nobody listens to Return, so the press must simply do nothing.
                 b0.PerformClick();
             }
         }
@@ -42,6 +43,7 @@ namespace MidaVex.Tests
         [Fact]
         public void SwipeOnAGridWithNobodyListeningIsIgnored()
         {
+            // A swipe of more than 50 px raises Slide, which nobody listens to here.
             new Swipeable().Swipe(80);
         }
 
