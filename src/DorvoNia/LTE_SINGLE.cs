@@ -180,6 +180,7 @@ namespace DorvoNia
             // tick.
             cm.AddButtons(ID_BUTTONS);
             cm.ActiveButtons = 0;
+            cm.ArrangeModes();
             cm.BorderColor = Color.FromArgb(0, 0xff, 0);
             cm.ForeColor = Color.FromArgb(0, 0xff, 0);
             cm.Return += new ReturnEventHandler(cm_Return);
