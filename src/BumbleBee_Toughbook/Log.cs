@@ -41,9 +41,9 @@ namespace BumbleBee_Toughbook
         public static string FileSize = "0 bytes";
 
         private static DorvoNia.DorvoNia lte = null;
-        public static void SetReference(DorvoNia.DorvoNia yjt)
+        public static void SetReference(DorvoNia.DorvoNia device)
         {
-            lte = yjt;
+            lte = device;
         }
 
         public static string GetStatusString()
@@ -134,7 +134,7 @@ namespace BumbleBee_Toughbook
                 buffer[7] = (byte)'E';
                 buffer[8] = (byte)' ';
                 // The header is written with record id 0, as Write puts its id argument first.
-                buffer[9] = (byte)1;
+                buffer[9] = 1;
                 for (i = 0; i < 6; i++)
                     buffer[10 + i] = (byte)lte.chSerialNumber[i];
 
@@ -166,7 +166,7 @@ namespace BumbleBee_Toughbook
             buffer = new byte[65];
             offs = 0;
 
-            buffer[offs++] = (byte)lte.ReportedFrequencyListLength;
+            buffer[offs++] = lte.ReportedFrequencyListLength;
 
             for (short j = 0; j < 16; j++)
             {
@@ -174,7 +174,7 @@ namespace BumbleBee_Toughbook
                 offs += 4;
             }
 
-            Write((byte)15, buffer, 65);
+            Write(DorvoNia.DorvoNia.rspGetLteFrequency, buffer, 65);
         }
 
         /// <summary>
@@ -183,7 +183,7 @@ namespace BumbleBee_Toughbook
         /// </summary>
         public static void Write(byte id, byte[] data, uint bytes)
         {
-            LogFile.Write((byte)id);
+            LogFile.Write(id);
             LogFile.Write((ushort)bytes);
             LogFile.Write(data, 0, (int)bytes);
 

@@ -157,7 +157,6 @@ namespace BumbleBee_Toughbook
                 return 0;
         }
 
-        static uint cs_count = 0;
         public static bool RecordComplete()
         {
 

@@ -160,12 +160,11 @@ namespace DorvoNia
 				return;
 
 			RecID   = (byte)e.ID;
-			RecData = new byte[ e.Length ];
 			RecData = e.Data;
 			RecLength = e.Length;
 
-			// Records are logged only at log level 2, after they have been processed.
-			if ( Log.LogStatus == 2 ) 
+			// Records are logged only while the log is open, after they have been processed.
+			if ( Log.LogStatus == Log.LS_OPEN ) 
 				Log.Write( RecID, RecData, RecLength );
 
 			// Responses drive a start-up chain: the firmware reply requests the serial number, and
@@ -390,8 +389,8 @@ namespace DorvoNia
 		{
 			for ( int i = 0; i < NOISE_ARRAY_MAX; i++ )
 			{
-				Noise   [ i ] = (short)0;
-				Interval[ i ] = (uint)0;
+				Noise   [ i ] = 0;
+				Interval[ i ] = 0;
 			}
 		}
 
@@ -555,12 +554,12 @@ namespace DorvoNia
 		}
 
 		/// <summary>
-		/// Returns -1 once 16 entries are held, the value of rspGPSData. Callers such as
-		/// SendFrequencyList ignore the return, so extra entries are silently dropped.
+		/// Returns -1 once 16 entries are held. Callers such as SendFrequencyList ignore the
+		/// return, so extra entries are silently dropped.
 		/// </summary>
 		public int AddFrequency( double frequency )
 		{
-			if ( Settings.FrequencyCount == DorvoNia.rspGPSData )
+			if ( Settings.FrequencyCount == 16 )
 				return ( -1 );
 
 			Settings.Frequencies[ Settings.FrequencyCount ] = frequency;
@@ -628,9 +627,9 @@ namespace DorvoNia
 		public void SendSingleFrequency()
 		{
 			short i = 0;
-			byte [] pkt = new byte[ DorvoNia.rspGPSData ];
+			byte [] pkt = new byte[ 16 ];
 			pkt[ i++ ] = (byte)DorvoNia.cmdSetLteFrequency;
-			pkt[ i++ ] = (byte)1;
+			pkt[ i++ ] = 1;
 
 			uint freq = Rf.StepCount( Settings.SingleFrequency );
 			Toolbox.ToBytes( freq, ref pkt, i );
@@ -649,7 +648,7 @@ namespace DorvoNia
 		{
 			short i = 0;
 
-			byte [] pkt = new byte[ DorvoNia.rspGPSData ];
+			byte [] pkt = new byte[ 16 ];
 			pkt[ i++ ] = (byte)DorvoNia.cmdSetSingleParameters;
 
 			uint freq = Rf.StepCount( Settings.SingleFrequency );

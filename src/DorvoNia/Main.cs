@@ -613,7 +613,7 @@ namespace DorvoNia
                 g.DrawString(strText, font, brush, clientRect, drawFormat);
 
             //Log bytes
-            if (Log.LogStatus == 2)
+            if (Log.LogStatus == Log.LS_OPEN)
             {
                 clientRect.X = (Width * 61) / 100;
                 clientRect.Width = (Width * 20) / 100;
