@@ -202,12 +202,12 @@ namespace DorvoNia
 
         public void MarkHighlightBegin(uint x)
         {
-            HighlightBegin = (int)DataToGridX(x);
+            HighlightBegin = DataToGridX(x);
         }
 
         public void MarkHighlightEnd(uint x)
         {
-            HighlightEnd = (int)DataToGridX(x);
+            HighlightEnd = DataToGridX(x);
         }
 
         /// <summary>
@@ -301,10 +301,10 @@ namespace DorvoNia
 
             // 0.4601 + 0.4399 = 0.9, so the box runs from the Extended CP line to the grid's right
             // edge. For Width 500: left 230, width 219.
-            int onep = (4601 * this.Width) / 10000;
-            int cny = (4399 * this.Width) / 10000;
+            int boxLeft = (4601 * this.Width) / 10000;
+            int boxWidth = (4399 * this.Width) / 10000;
 
-            g.DrawRectangle(LimePen, onep, this.Height / 10, cny, 8 * this.Height / 10);
+            g.DrawRectangle(LimePen, boxLeft, this.Height / 10, boxWidth, 8 * this.Height / 10);
             rect.Y = GridTop - rect.Height;
             sfv.Alignment = StringAlignment.Center;
             // 0.26 of the width is the vertical grid line i = 2, whose delay label is 0.
@@ -312,20 +312,20 @@ namespace DorvoNia
             rect.X = (26*this.Width)/100 - rect.Width / 2;
             g.DrawString("0", LegendFont, LimeBrush, rect, sfv);
             g.DrawLine(new Pen(System.Drawing.Color.Green, 2), dcpl, this.Height / 10, dcpl, 9 * this.Height / 10);
-            int greencount = dcpl;
+            int greenLineX = dcpl;
             // (0.3163 - 0.26) / 0.08 * 7 puts this line about 4.93 label units right of 0.
             dcpl = (3163 * this.Width) / 10000;
             rect.X = (3163 * this.Width) / 10000 - rect.Width / 2;
             g.DrawString("Normal CP", LegendFont, LimeBrush, rect, sfv);
             g.DrawLine(new Pen(System.Drawing.Color.Yellow, 2), dcpl, this.Height / 10, dcpl, 9 * this.Height / 10);
-            int yellowcount = dcpl;
-            // Same x as onep, so this line is the left edge of the lime box. It lies about 17.5
+            int yellowLineX = dcpl;
+            // Same x as boxLeft, so this line is the left edge of the lime box. It lies about 17.5
             // label units right of 0.
             dcpl = (4601 * this.Width) / 10000;
             rect.X = (4601 * this.Width) / 10000 - rect.Width / 2;
             g.DrawString("Extended CP", LegendFont, LimeBrush, rect, sfv);
             g.DrawLine(new Pen(System.Drawing.Color.Red, 2), dcpl, this.Height / 10, dcpl, 9 * this.Height / 10);
-            int redcount = dcpl;
+            int redLineX = dcpl;
 
             sfv.Alignment = StringAlignment.Far;
             double z = DataTop;
@@ -355,15 +355,15 @@ namespace DorvoNia
                     // Lines are coloured by region: blue up to the 0 line, then green, yellow, and
                     // red past Extended CP. The test is strict, so a line exactly on a marker
                     // takes the left region's colour.
-                    if (x > redcount)
+                    if (x > redLineX)
                         g.DrawLine(new Pen(Color.Red), x, this.Height / 10, x, 9 * this.Height / 10);
                     else
                     {
-                        if (x > yellowcount)
+                        if (x > yellowLineX)
                             g.DrawLine(new Pen(Color.Yellow), x, this.Height / 10, x, 9 * this.Height / 10);
                         else
                         {
-                            if (x > greencount)
+                            if (x > greenLineX)
                                 g.DrawLine(new Pen(Color.Green), x, this.Height / 10, x, 9 * this.Height / 10);
                             else
                                 g.DrawLine(new Pen(Color.Blue), x, this.Height / 10, x, 9 * this.Height / 10);

@@ -27,7 +27,7 @@ namespace DorvoNia {
         private String[,] PageText = new String[50, 5];
         private ButtonMenu bm;
 
-        private ReturnEventHandler ae;
+        private ReturnEventHandler returnHandler;
 
       #endregion
 
@@ -60,15 +60,15 @@ namespace DorvoNia {
         public event ReturnEventHandler Return {
             // Add and remove lock on this instance.
             [MethodImpl(MethodImplOptions.Synchronized)]
-            add { ae += value; }
+            add { returnHandler += value; }
             [MethodImpl(MethodImplOptions.Synchronized)]
-            remove { ae -= value; }
+            remove { returnHandler -= value; }
         }
 
         protected virtual void OnReturn(ReturnEventArgs e) {
-            // Return needs a subscriber before RETURN is pressed, since ae stays null until one is
-            // added.
-            ae(this, e);
+            // Return needs a subscriber before RETURN is pressed, since returnHandler stays null
+            // until one is added.
+            returnHandler(this, e);
         }
 
         private void Fields_Load(object sender, EventArgs e) {

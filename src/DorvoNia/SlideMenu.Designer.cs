@@ -30,15 +30,15 @@ namespace DorvoNia
         {
          this.SuspendLayout();
          // 
-         // SlideControl
+         // SlideMenu
          // 
          this.AutoScaleDimensions = new System.Drawing.SizeF(6F, 13F);
          this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-         this.Name = "SlideControl";
+         this.Name = "SlideMenu";
          this.Size = new System.Drawing.Size(729, 338);
-         this.Load += new System.EventHandler(this.SlideControl_Load);
-         this.Click += new System.EventHandler(this.SlideControl_Click);
-         this.Resize += new System.EventHandler(this.SlideControl_Resize);
+         this.Load += new System.EventHandler(this.SlideMenu_Load);
+         this.Click += new System.EventHandler(this.SlideMenu_Click);
+         this.Resize += new System.EventHandler(this.SlideMenu_Resize);
          this.ResumeLayout(false);
 
         }

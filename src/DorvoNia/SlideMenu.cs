@@ -27,11 +27,8 @@ namespace DorvoNia
             this.BackColor = Color.Black;
             ModeImages = il;
         }
-        private void SlideControl_Load(object sender, EventArgs e)
+        private void SlideMenu_Load(object sender, EventArgs e)
         {
-            int Xsize = (this.Width - (20 * ButtonCount)) / ButtonCount;
-            
-           
         }
 
         public void AddMode(Image im, string s)
@@ -60,7 +57,7 @@ namespace DorvoNia
             ArrangeModes();
         }
 
-        private void SlideControl_Resize(object sender, EventArgs e)
+        private void SlideMenu_Resize(object sender, EventArgs e)
         {
             ArrangeModes();
         }
@@ -83,7 +80,7 @@ namespace DorvoNia
             }
         }
 
-        private void SlideControl_Click(object sender, EventArgs e)
+        private void SlideMenu_Click(object sender, EventArgs e)
         {
         }
 

@@ -194,11 +194,11 @@ namespace DorvoNia
             if (!Loaded) return;
 
             
-            // Example for the designer size 347 x 338: Xsize = 109, Ysize = 63, Yhite = 53. Only
+            // Example for the designer size 347 x 338: Xsize = 109, Ysize = 63, Yheight = 53. Only
             // four of the five rows are used.
             int Xsize = (this.Width - 20)/3;
             int Ysize = (this.Height - 20)/5;
-            int Yhite = Ysize - 10;
+            int Yheight = Ysize - 10;
 
             int Y = 10;
 
@@ -206,26 +206,26 @@ namespace DorvoNia
             TriggerOn.Left = this.Width / 2 - Xsize;
             TriggerOn.Top = Y;
             TriggerOn.Width = Xsize;
-            TriggerOn.Height = Yhite;
+            TriggerOn.Height = Yheight;
 
             TriggerOff.Left = this.Width / 2;
             TriggerOff.Top = Y;
             TriggerOff.Width = Xsize;
-            TriggerOff.Height = Yhite;
+            TriggerOff.Height = Yheight;
 
             Y += Ysize;
 
             TriggerLevel.Left = 10;
             TriggerLevel.Top = Y;
             TriggerLevel.Width = this.Width - 20;
-            TriggerLevel.Height = Yhite;
+            TriggerLevel.Height = Yheight;
 
             Y += Ysize;
 
             TriggerDelay.Left = 10;
             TriggerDelay.Top = Y;
             TriggerDelay.Width = this.Width - 20;
-            TriggerDelay.Height = Yhite;
+            TriggerDelay.Height = Yheight;
 
             Y += Ysize;
 
@@ -233,7 +233,7 @@ namespace DorvoNia
             Exit.Left = this.Width / 2 - Xsize / 2;
             Exit.Top = Y;
             Exit.Width = Xsize;
-            Exit.Height = Yhite;
+            Exit.Height = Yheight;
 
            
         }
