@@ -157,7 +157,7 @@ namespace DorvoNia
                 case PAGE_MAIN * 100 + 1: //DELETE Selected
                     // SelectedIndex is -1 when nothing is selected.
                     if (lbFrequencies.SelectedIndex >= 0)
-                        lbFrequencies.Items.RemoveAt((int)lbFrequencies.SelectedIndex);
+                        lbFrequencies.Items.RemoveAt(lbFrequencies.SelectedIndex);
                     else
                         MessageBox.Show("Select a frequency to delete.");
                     break;

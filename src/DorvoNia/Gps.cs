@@ -131,7 +131,7 @@ namespace DorvoNia
 
                 // The raw reading is multiplied by 2e-08, so a raw 5,000,000,000 becomes 100.000
                 // meters. Speed and bearing use the same factor.
-                alt = ((double)(gd.Altitude)) * 2e-08;
+                alt = gd.Altitude * 2e-08;
                 if (gd.AltitudeDirection == 1)
                 {
                     alt = -(alt);
@@ -139,8 +139,8 @@ namespace DorvoNia
 
                 AltString = "Altitude          = " + alt.ToString("F03") + " meters";
 
-                speed = ((double)(gd.Speed)) * 2e-08;
-                bearing = ((double)(gd.Bearing)) * 2e-08;
+                speed = gd.Speed * 2e-08;
+                bearing = gd.Bearing * 2e-08;
 
 
                 VelocityString = "Velocity          = " + speed.ToString("F03") + " km/h          " + bearing.ToString("F01") + " degrees from North";
@@ -289,7 +289,7 @@ namespace DorvoNia
             {
 
                 case 4:
-                    OnReturn(new ReturnEventArgs(PAGE_NONE));
+                    OnReturn(new ReturnEventArgs(-1));
                     break;
                 default:
                     break;

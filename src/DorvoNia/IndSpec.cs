@@ -80,8 +80,8 @@ namespace DorvoNia
 
         void btnReturn_Click(object sender, EventArgs e)
         {
-            // Reports PAGE_NONE, while the menu's RETURN button reports 14.
-            OnReturn(new ReturnEventArgs(PAGE_NONE));
+            // Reports -1 (the main menu), while the menu's RETURN button reports 14.
+            OnReturn(new ReturnEventArgs(-1));
         }
 
         public void Hibernate()
@@ -99,7 +99,7 @@ namespace DorvoNia
         }
         public void Restore()
         {
-            LtePortal.SetMode(9, 4); //restore the LTE mode
+            LtePortal.SetMode(DorvoNia.LTE_SINGLE_MODE, DorvoNia.LSM_INDSPEC); //restore the LTE mode
             HeaderLoaded = false;
             LtePortal.Attach(new LteDataHandler(NewLteData));
             Dock = DockStyle.Fill;
@@ -224,8 +224,8 @@ namespace DorvoNia
         {
             // The key is page times 100 plus button index, so RETURN on page 0 is 4 and button 2
             // on page 1 would be 102.
-            int newley = CurrentPage * 100 + index;
-            switch (newley)
+            int button = CurrentPage * 100 + index;
+            switch (button)
             {
                 case 4: //Return
                     OnReturn(new ReturnEventArgs(14));

@@ -88,7 +88,7 @@ namespace DorvoNia
         {
             // The mode is set before attaching, and the items and bars are cleared so cells from
             // an earlier session do not reappear.
-            LtePortal.SetMode((byte)LTE_LIB.LteMODES.LTE_SINGLE, 1);
+            LtePortal.SetMode((byte)LTE_LIB.LteMODES.LTE_SINGLE, DorvoNia.LSM_SINGLE);
             LtePortal.Attach(NewLteData);
             Dock = DockStyle.Fill;
             Visible = true;
@@ -161,8 +161,8 @@ namespace DorvoNia
             PageText[0, 3] = "3 MHz";
             PageText[0, 4] = "RETURN";
             bm = new ButtonMenu(this);
-            bm.Left = 86 * Width / 100; ;
-            bm.Top = 10; ;
+            bm.Left = 86 * Width / 100;
+            bm.Top = 10;
             bm.Width = 13 * Width / 100;
             bm.Height = Height - 20;
             bm.AddButtons(5);
@@ -172,8 +172,8 @@ namespace DorvoNia
             bm.Return += new ReturnEventHandler(bm_Return);
 
             cm = new ButtonMenu(this);
-            cm.Left = 86 * Width / 100; ;
-            cm.Top = 10; ;
+            cm.Left = 86 * Width / 100;
+            cm.Top = 10;
             cm.Width = 13 * Width / 100;
             cm.Height = Height - 20;
             // There are up to 16 ID buttons, and none are active until LoadIDS runs on the first

@@ -172,7 +172,7 @@ namespace DorvoNia
                             {
                                 Mp[i].re = BitConverter.ToInt16(data, p);
                                 p += 2;
-                                if (p > end - 1 || p >= end)
+                                if (p > end - 1)
                                 {
                                     break;
                                 }

@@ -70,7 +70,7 @@ namespace DorvoNia
             Graphics gr = e.Graphics;           
             
             using (Pen rectpen = new Pen(Color.Yellow, 5))
-                Toolbox.DrawRoundRect(gr, rectpen, 20, 20, Width-40, Height-40, (float)20);
+                Toolbox.DrawRoundRect(gr, rectpen, 20, 20, Width-40, Height-40, 20);
         }
 
         private void Spectrum_Load(object sender, EventArgs e)
