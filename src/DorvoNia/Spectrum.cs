@@ -351,13 +351,15 @@ namespace DorvoNia
                         Settings.LastSpanHz = Settings.SpanHz;
                     Update1Needed = true;
                 }
-                if (Update1Needed || Settings.StartHz != Settings.CenterHz - Settings.SpanHz/2.0 || Settings.StopHz != Settings.CenterHz + Settings.SpanHz/2.0)
+                // For example, centre 2400 MHz and span 20 MHz give start 2390 MHz and stop
+                // 2410 MHz. Besides every chunk until timer1's next tick, these are stored on any
+                // chunk whose centre and span no longer match START and STOP.
+                double startHz = Settings.CenterHz - Settings.SpanHz/2.0;
+                double stopHz = Settings.CenterHz + Settings.SpanHz/2.0;
+                if (Update1Needed || Settings.StartHz != startHz || Settings.StopHz != stopHz)
                 {
-                    // For example, centre 2400 MHz and span 20 MHz give start 2390 MHz and stop
-                    // 2410 MHz. Besides every chunk until timer1's next tick, this runs on any
-                    // chunk whose centre and span no longer match START and STOP.
-                    Settings.StartHz = Settings.CenterHz - Settings.SpanHz/2.0;
-                    Settings.StopHz = Settings.CenterHz + Settings.SpanHz/2.0;
+                    Settings.StartHz = startHz;
+                    Settings.StopHz = stopHz;
                     Update2Needed = true;
                 }
 
